@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class PurchableItem : MonoBehaviour {
+
+
+
+    public PurchableItemType PurchType;
+
+}
