@@ -5,7 +5,7 @@ using UnityEngine;
 
 class NetworkSettings
 {
-    public static string MASTER_IP = "203.0.113.10";
+    public static string MASTER_IP = System.Environment.GetEnvironmentVariable("RAFT_MASTER_IP") ?? "203.0.113.10";
     public static int MASTER_PORT = 12345;
 }
 

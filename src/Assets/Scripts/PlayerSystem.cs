@@ -309,7 +309,7 @@ public class PlayerSystem : ISystem
         return minDist;
     }
 
-    public void setActiveItem(ItemType it, bool bShowNotif )
+    public void setActiveItem(ItemType it, bool bShowNotif = false )
     {
         if( creatingObject != null )
         {

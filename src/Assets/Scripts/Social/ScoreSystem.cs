@@ -6,6 +6,7 @@ using System.Collections.Generic;
 public enum GameLeaderboard
 {
     ZenFinalScore,
+    Richests = ZenFinalScore,
         
 }
 
@@ -101,6 +102,7 @@ public class ScoreSystem : ISystem
 
     public void Auth()
     {
+        if (Social.localUser.authenticated) { FetchAchievments(); } else { AuthGameCenter(); }
     }
 
     static void FetchAchievments()
@@ -204,6 +206,7 @@ public class ScoreSystem : ISystem
 
     public static void ReportIntScoreToLeaderboard(GameLeaderboard leaderboard, long score)
     {
+        Social.ReportScore(score, GetLeaderboardIdFromName(leaderboard), Singleton.load);
     }
 
     static void FlagAchievmentCompleted(string id)
@@ -220,5 +223,7 @@ public class ScoreSystem : ISystem
 
     public static void ReportFinishedAchievment(GameAchievment ach)
     {      
+        string id = GetAchievmentIdFromName(ach);
+        if (!IsAchievmentIdCompleted(id)) { Social.ReportProgress(id, 100, Singleton.load); FlagAchievmentCompleted(id); }
     }
 }

@@ -1,0 +1,8 @@
+public struct RoomInfo
+{
+    public string name;
+    public int players;
+    public int maxPlayers;
+    public int time;
+    public bool isPassword;
+}

@@ -1,0 +1,6 @@
+public class CraftableDef
+{
+    public ItemType createdType;
+    public ItemType[] reqTypes;
+    public int[] reqCnts;
+}

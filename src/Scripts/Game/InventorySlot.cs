@@ -1,0 +1,5 @@
+public class InventorySlot
+{
+    public ItemType type;
+    public int count;
+}
