@@ -242,6 +242,16 @@ public class HostCommands
             if (!t.IsAssignableFrom(rt)) throw new Exception(rt.Name + " is not a " + t.Name);
             return RaftScene.Find(rt, label, index) ?? throw new Exception("no " + s + " in the scene");
         }
+        if (t.IsValueType && s.StartsWith("{"))
+        {
+            object v = Activator.CreateInstance(t);
+            foreach (var kv in System.Text.RegularExpressions.Regex.Split(s.Trim('{', '}'), @",\s*(?=\w+=)"))
+            {
+                var fi = t.GetField(kv.Substring(0, kv.IndexOf('='))) ?? throw new Exception(t.Name + " has no field " + kv);
+                fi.SetValue(v, Parse(kv.Substring(kv.IndexOf('=') + 1), fi.FieldType));
+            }
+            return v;
+        }
         throw new Exception("can't read a " + t.Name + " from '" + s + "'");
     }
 

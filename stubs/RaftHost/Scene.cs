@@ -270,7 +270,7 @@ public static class RaftScene
         // 3D buttons and hints: inactive scene objects on the canvas, cloned by createButton3D / createHint3D
         var b3 = R(cv, "Buttons3D", 640, 360, 1280, 720);
         ui.PrefabButton3D = W<Button>(b3, "Button3D", 640, 360, 240, 50, false);
-        ui.PrefabButton3D.gameObject.AddComponent<MyButton3D>();
+        On(ui.PrefabButton3D, ui.PrefabButton3D.gameObject.AddComponent<MyButton3D>().MyOnClick);
         ui.PrefabHint3D = W<Button>(b3, "Hint3D", 640, 360, 240, 50, false);
         ui.PrefabHint3D.gameObject.AddComponent<MyButton3D>().bIsHintOnly = true;
 
@@ -565,7 +565,7 @@ public static class RaftScene
         cam.transform.position = player.transform.position;
         pm.c = cam.GetComponent<Camera>();
 
-        var ps = Root("PlayerSystem", true, typeof(PlayerSystem)).GetComponent<PlayerSystem>();
+        var ps = player.AddComponent<PlayerSystem>(); // on the player: the shark flees a lit torch from its position
         ps.pm = pm;
         foreach (var f in typeof(PlayerSystem).GetFields().Where(f => f.Name.StartsWith("cam_")))
             f.SetValue(ps, Child(cam, f.Name, new Vector3(0.25f, -0.25f, 0.6f), true, typeof(MeshRenderer)));

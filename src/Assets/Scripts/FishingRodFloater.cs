@@ -35,6 +35,11 @@ public class FishingRodFloater : MonoBehaviour
         return inWater;
     }
 
+    void OnDisable()
+    {
+        fish = false;
+    }
+
     void Update()
     {
         if (takenOut)
