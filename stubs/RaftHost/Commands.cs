@@ -21,7 +21,7 @@ public class HostCommands
     readonly TextWriter output;
     public readonly List<string> Notifications = new List<string>();
 
-    public HostCommands(TextWriter output = null) { this.output = output ?? Console.Out; }
+    public HostCommands(TextWriter output) { this.output = output; }
 
     // One command line; an error prints one line and the host goes on.
     public void Run(string line)
@@ -73,7 +73,7 @@ public class HostCommands
     // a mark of its own in the alpha (0.999 / 0.001), so the next show is seen even with the same text.
     public void Check()
     {
-        var ui = UIGamePlayMain.Singleton ? UIGamePlayMain.Singleton : RaftScene.Find<UIGamePlayMain>();
+        var ui = UIGamePlayMain.Singleton;
         if (ui == null) return;
         Look(ui.NotificationText, 1f, 0.999f);
         Look(ui.SharkDestroyingNotif, 0f, 0.001f);
@@ -82,14 +82,9 @@ public class HostCommands
     void Look(Text t, float shown, float mark)
     {
         if (t == null || string.IsNullOrEmpty(t.text) || t.canvasRenderer.GetAlpha() != shown) return;
-        Note(t.text);
+        Notifications.Add(t.text);
+        output.WriteLine("notification: " + t.text);
         t.canvasRenderer.SetAlpha(mark);
-    }
-
-    void Note(string text)
-    {
-        Notifications.Add(text);
-        output.WriteLine("notification: " + text);
     }
 
     // ---------------------------------------------------------------- paths
@@ -119,7 +114,7 @@ public class HostCommands
             var m = Member(cur?.GetType() ?? stat, seg);
             if (cur == null && !IsStatic(m)) throw new Exception("no " + type.Name + " in the scene");
             var s = new Step { holder = cur, member = m };
-            s.value = m is FieldInfo f ? f.GetValue(cur) : m is PropertyInfo p ? p.GetValue(cur) : Invoke((MethodInfo)m, cur, null);
+            s.value = m is FieldInfo f ? f.GetValue(cur) : m is PropertyInfo p ? p.GetValue(cur) : ((MethodInfo)m).Invoke(cur, null);
             s.type = m is FieldInfo f2 ? f2.FieldType : m is PropertyInfo p2 && p2.CanWrite ? p2.PropertyType : null;
             steps.Add(s);
             if (at >= 0)
@@ -172,18 +167,11 @@ public class HostCommands
             try { a = Bind(m.GetParameters(), args); }
             catch (Exception e) { why = e; continue; }
             if (a == null) continue;
-            object r = Invoke(m, m.IsStatic ? null : target, a);
-            if (r is IEnumerator e2 && target is MonoBehaviour mb) mb.StartCoroutine(e2);
-            else if (m.ReturnType != typeof(void)) output.WriteLine(Show(r));
+            object r = m.Invoke(m.IsStatic ? null : target, a);
+            if (m.ReturnType != typeof(void)) output.WriteLine(Show(r));
             return;
         }
         throw new Exception("no " + type.Name + "." + name + " takes '" + args + "'" + (why != null ? ": " + why.Message : ""));
-    }
-
-    static object Invoke(MethodInfo m, object target, object[] args)
-    {
-        try { return m.Invoke(target, args); }
-        catch (TargetInvocationException e) { throw e.InnerException ?? e; }
     }
 
     // Arguments by parameter: one token each (quotes and [..] kept together); a last string parameter takes the rest of the line.
@@ -210,7 +198,7 @@ public class HostCommands
 
     // ---------------------------------------------------------------- values
 
-    public static object Parse(string s, Type t)
+    static object Parse(string s, Type t)
     {
         s = s.Trim();
         if (t == typeof(string)) return s.Length >= 2 && s[0] == '"' && s[s.Length - 1] == '"' ? s.Substring(1, s.Length - 2) : s;
@@ -325,7 +313,7 @@ public class HostCommands
         return s.Substring(0, b);
     }
 
-    public static Type FindType(string name)
+    static Type FindType(string name)
     {
         if (types.TryGetValue(name, out var t)) return t;
         foreach (var a in Assemblies)

@@ -14,7 +14,6 @@ using Object = UnityEngine.Object;
 public static class RaftScene
 {
     static readonly List<GameObject> roots = new List<GameObject>(), wake = new List<GameObject>(), prefabs = new List<GameObject>();
-    static Transform cv;
     static Material mat;
     public static string BlankImagePath;
     const string BlankPng = "iVBORw0KGgoAAAANSUhEUgAAAAEAAAABCAYAAAAfFcSJAAAADUlEQVR42mNkYPhfDwAChwGA60e6kgAAAABJRU5ErkJggg==";
@@ -50,7 +49,7 @@ public static class RaftScene
     }
 
     // The scene's objects (inactive ones too) in hierarchy order, active ones first; the lookup the host commands use.
-    public static List<Object> FindAll(Type type)
+    static List<Object> FindAll(Type type)
     {
         var gos = new List<GameObject>();
         foreach (var r in roots) if (r != null) Collect(r.transform, gos);
@@ -68,7 +67,7 @@ public static class RaftScene
     }
 
     // The index-th (from 1) object of the type whose object name or a label text in it equals the label, else contains it.
-    public static Object Find(Type type, string label = null, int index = 1)
+    public static Object Find(Type type, string label, int index)
     {
         var all = FindAll(type);
         if (!string.IsNullOrEmpty(label))
@@ -93,24 +92,33 @@ public static class RaftScene
 
     // ---------------------------------------------------------------- building helpers
 
+    // Adds the components; a renderer gets the blank material.
+    static GameObject Add(GameObject go, params Type[] comps)
+    {
+        foreach (var c in comps) go.AddComponent(c);
+        if (go.GetComponent<MeshRenderer>() is MeshRenderer r) r.sharedMaterial = mat;
+        return go;
+    }
+
+    static GameObject Mesh(GameObject go) => Add(go, typeof(MeshRenderer));
+
     static GameObject Root(string name, bool active, params Type[] comps)
     {
         var go = new GameObject(name);
         go.SetActive(false);
         roots.Add(go);
         if (active) wake.Add(go);
-        foreach (var c in comps) go.AddComponent(c);
+        return Add(go, comps);
+    }
+
+    static GameObject Prefab(GameObject go)
+    {
+        go.SetActive(false);
+        prefabs.Add(go);
         return go;
     }
 
-    static GameObject Prefab(string name, params Type[] comps)
-    {
-        var go = new GameObject(name);
-        go.SetActive(false);
-        prefabs.Add(go);
-        foreach (var c in comps) go.AddComponent(c);
-        return go;
-    }
+    static GameObject Prefab(string name, params Type[] comps) => Add(Prefab(new GameObject(name)), comps);
 
     static GameObject Child(GameObject parent, string name, Vector3 local, bool active = true, params Type[] comps)
     {
@@ -118,17 +126,15 @@ public static class RaftScene
         go.transform.SetParent(parent.transform, false);
         go.transform.localPosition = local;
         go.layer = parent.layer;
-        foreach (var c in comps) go.AddComponent(c);
-        if (go.GetComponent<MeshRenderer>() != null) go.GetComponent<MeshRenderer>().sharedMaterial = mat;
+        Add(go, comps);
         if (!active) go.SetActive(false);
         return go;
     }
 
     static BoxCollider Box(GameObject go, Vector3 center, Vector3 size, bool trigger = false)
     {
-        var b = go.GetComponent<BoxCollider>() ?? go.AddComponent<BoxCollider>();
+        var b = go.AddComponent<BoxCollider>();
         b.center = center; b.size = size; b.isTrigger = trigger;
-        if (go.GetComponent<MeshRenderer>() != null) go.GetComponent<MeshRenderer>().sharedMaterial = mat;
         return b;
     }
 
@@ -193,18 +199,6 @@ public static class RaftScene
         return rt;
     }
 
-    static GameObject Mesh(GameObject go)
-    {
-        (go.GetComponent<MeshRenderer>() ?? go.AddComponent<MeshRenderer>()).sharedMaterial = mat;
-        return go;
-    }
-
-    static void Cost(Buildable b, params object[] typeAndCount)
-    {
-        b.reqTypes = typeAndCount.Where((v, i) => i % 2 == 0).Cast<ItemType>().ToArray();
-        b.reqCnts = typeAndCount.Where((v, i) => i % 2 == 1).Cast<int>().ToArray();
-    }
-
     // ---------------------------------------------------------------- the scene
 
     static void Build(bool testNetwork)
@@ -213,14 +207,10 @@ public static class RaftScene
         var blankTex = new Texture2D(1, 1) { name = "Blank" };
 
         // Canvas with the main UI controller
-        var canvas = new GameObject("Canvas", typeof(RectTransform));
-        canvas.SetActive(false);
-        roots.Add(canvas); wake.Add(canvas);
-        cv = canvas.transform;
-        ((RectTransform)cv).sizeDelta = new Vector2(1280, 720);
-        cv.position = new Vector3(640, 360, 0);
-        var ui = canvas.AddComponent<UIGamePlayMain>();
-        ui.CanvasScalerForCanvas1 = canvas.AddComponent<CanvasScaler>();
+        var cv = R(null, "Canvas", 640, 360, 1280, 720, false);
+        roots.Add(cv.gameObject); wake.Add(cv.gameObject);
+        var ui = cv.gameObject.AddComponent<UIGamePlayMain>();
+        ui.CanvasScalerForCanvas1 = cv.gameObject.AddComponent<CanvasScaler>();
 
         // HUD
         var hud = R(cv, "Hud", 640, 360, 1280, 720);
@@ -445,8 +435,7 @@ public static class RaftScene
         uiInv.MovingItems_AmountInput = W<InputField>(moving, "MovingItems_AmountInput", 640, 150, 120, 40);
 
         // item box prefab: the raycast target (BgImg) on the root with the ItemInfoBox
-        var box = R(null, "ItemInfoBox", 0, 0, 90, 90).gameObject;
-        box.SetActive(false); prefabs.Add(box);
+        var box = Prefab(R(null, "ItemInfoBox", 0, 0, 90, 90).gameObject);
         var ib = box.AddComponent<ItemInfoBox>();
         ib.BgImg = box.AddComponent<RawImage>();
         box.AddComponent<Button>(); box.AddComponent<CanvasGroup>(); box.AddComponent<EventTrigger>();
@@ -466,17 +455,15 @@ public static class RaftScene
         // map-list and default button prefabs
         foreach (var n in new[] { "Prefab_DefaultBtn", "Prefab_DefaultBtnForMapLoading" })
         {
-            var b = W<Button>(null, n, 0, 0, 480, 44);
-            b.gameObject.SetActive(false); prefabs.Add(b.gameObject);
-            b.gameObject.AddComponent<DefaultButtonHandler>().Txt = b.transform.GetChild(0).GetComponent<Text>();
-            typeof(UIGamePlayMain).GetField(n).SetValue(ui, b.gameObject);
+            var b = Prefab(W<Button>(null, n, 0, 0, 480, 44).gameObject);
+            b.AddComponent<DefaultButtonHandler>().Txt = b.transform.GetChild(0).GetComponent<Text>();
+            typeof(UIGamePlayMain).GetField(n).SetValue(ui, b);
         }
 
         // new-item rows
         var queue = Grid(cv, "NewItemQueue", 1150, 450, 220, 240, 1, 220, 60);
         var q = queue.gameObject.AddComponent<UINewItemQueue>();
-        var row = R(null, "NewItem", 0, 0, 220, 50).gameObject;
-        row.SetActive(false); prefabs.Add(row);
+        var row = Prefab(R(null, "NewItem", 0, 0, 220, 50).gameObject);
         var nq = row.AddComponent<NewQueueItem>();
         nq.cnvsGroup = row.AddComponent<CanvasGroup>();
         nq.Name = W<Text>(row.transform, "Name", -30, 0, 150, 40);
@@ -509,10 +496,9 @@ public static class RaftScene
         um.PasswordWindow = passWin.gameObject;
         um.passwordField = W<InputField>(passWin, "passwordField", 640, 400, 300, 40);
         On(W<Button>(passWin, "OnTryJoinWithPassword", 640, 320), um.OnTryJoinWithPassword);
-        var server = W<Button>(null, "UIServerItem", 0, 0, 600, 44);
-        server.gameObject.SetActive(false); prefabs.Add(server.gameObject);
-        server.gameObject.AddComponent<ServerItem>().TxtName = server.transform.GetChild(0).GetComponent<Text>();
-        um.UIServerItem = server.gameObject;
+        var server = Prefab(W<Button>(null, "UIServerItem", 0, 0, 600, 44).gameObject);
+        server.AddComponent<ServerItem>().TxtName = server.transform.GetChild(0).GetComponent<Text>();
+        um.UIServerItem = server;
 
         Root("EventSystem", true, typeof(EventSystem));
 
@@ -612,7 +598,8 @@ public static class RaftScene
             Box(p, center, size);
             var b = p.GetComponent<Buildable>();
             b.type = t;
-            Cost(b, cost);
+            b.reqTypes = cost.Where((v, i) => i % 2 == 0).Cast<ItemType>().ToArray();
+            b.reqCnts = cost.Where((v, i) => i % 2 == 1).Cast<int>().ToArray();
             return b;
         }
         var floorSize = new Vector3(1, 0.2f, 1);
@@ -650,7 +637,7 @@ public static class RaftScene
         if (testNetwork) Root("TestNetworkManager", true, typeof(TestNetworkManager));
 
         // CoreGameplay last: its Awake runs every Init once everything else is awake
-        var core = Root("CoreGameplay", true, typeof(CoreGameplay)).GetComponent<CoreGameplay>();
+        var core = Root("CoreGameplay", false, typeof(CoreGameplay)).GetComponent<CoreGameplay>();
         core.dataSystem = Root("DataSystem", true, typeof(DataSystem)).GetComponent<DataSystem>();
         core.mainSystem = Root("MainSystem", true, typeof(MainSystem)).GetComponent<MainSystem>();
         core.scoreSystem = Root("ScoreSystem", true, typeof(ScoreSystem)).GetComponent<ScoreSystem>();
@@ -663,7 +650,7 @@ public static class RaftScene
         core.iaps = Root("IAPManager", true, typeof(IAPManager)).GetComponent<IAPManager>();
         core.imageStreamer = itemImg;
         core.timeofdaymanager = tod;
-        wake.Remove(core.gameObject); wake.Add(core.gameObject);
+        wake.Add(core.gameObject);
 
         foreach (var p in prefabs) { StubPlayer.MarkAsPrefab(p); p.SetActive(true); }
         foreach (var r in wake) r.SetActive(true);

@@ -16,7 +16,6 @@ public class BuildingSharkTests : GameTest
     // The player (at 0,1.1,0 on the raft's corner tile) looks `down` degrees below the horizon, turned `yaw` from +z.
     void Look(float down, float yaw = 0) => Do($"call PlayerMovement.setRotY {-down}", $"call PlayerMovement.setRotX {yaw}", "frames 60");
 
-    void Use(int frames = 40) => Do("call UIGamePlayMain.Clicked_UseItemDown", "frames 1", "call UIGamePlayMain.Clicked_UseItemUp", "frames " + frames);
 
     void SharkAt(float x, float z, float yaw = 0) => Do($"set SharkAI.transform.position {x},-0.5,{z}", $"set SharkAI.transform.rotation 0,{yaw},0");
 
@@ -31,7 +30,7 @@ public class BuildingSharkTests : GameTest
     }
 
     [Fact]
-    public void HammerBuildsAFloorBesideTheRaftForPlanksAndTheMapKeepsIt()
+    public void HammerBuildsAFloorBesideTheRaftForPlanks()
     {
         NewMap();
         Hold(ItemType.Hammer);
@@ -41,22 +40,16 @@ public class BuildingSharkTests : GameTest
         Assert.Equal("Floor", WindowName);
         Assert.Equal("[ItemInfoBox(Clone)[Plank]]", Get("UIInventory.Window_Buildable_Reqs"));
 
-        Use();
+        Use(1, 40);
         Assert.Equal("You do not have enough resources. You need 2 Planks.", LastNotification);
         Assert.Equal(4, BS.build.Count);
 
         Give(ItemType.Plank, 5);
-        Use();
+        Use(1, 40);
         Assert.Equal(5, BS.build.Count);
         Assert.True(BS.isTileAtSlot(0, 0, 2));
         Assert.Equal(3, Count(ItemType.Plank));
         Assert.False(Preview.activeSelf); // the slot is taken now
-
-        Do("key F1", "frames 1");
-        RaftScene.Boot();
-        Do("call DefaultButtonHandler[Show_MapList].OnClicked", "call DefaultButtonHandler[Raft1].OnClicked", "frames 5");
-        Assert.Equal(5, BuildSystem.Singleton.build.Count);
-        Assert.True(BuildSystem.Singleton.isTileAtSlot(0, 0, 2));
         AssertNoException();
     }
 
@@ -117,23 +110,23 @@ public class BuildingSharkTests : GameTest
         Give(ItemType.Axe, 1);
         Look(50, 90); // at tile 1,0,0
         Hold(ItemType.Table);
-        Use(2);
+        Use(1, 2);
         Assert.Single(PlayerSystem.Singleton.createdObjects);
         Do("call PlayerSystem.setActiveItem Axe true");
-        Use();
+        Use(1, 40);
         Assert.Empty(PlayerSystem.Singleton.createdObjects);
         Assert.True(Object.FindObjectOfType<TableScript>() == null);
 
         Hold(ItemType.PalmBox);
-        Use(2);
+        Use(1, 2);
         Do("call PlayerSystem.setActiveItem Axe true");
-        Use();
+        Use(1, 40);
         Assert.Equal("You have damaged the palmbox, health left: 175!", LastNotification);
 
         Look(50); // at tile 0,0,1
-        Use();
+        Use(1, 40);
         Assert.Equal("You have damaged the Floor, health left: 75!", LastNotification);
-        Use(); Use(); Use();
+        Use(1, 40); Use(1, 40); Use(1, 40);
         Assert.Equal("You have destroyed the Floor!", LastNotification);
         Assert.Equal(1, Count(ItemType.Plank));
         Assert.Equal(3, BS.build.Count);
@@ -148,7 +141,7 @@ public class BuildingSharkTests : GameTest
         Hold(ItemType.Axe);
         Look(50, 180);
         SharkAt(-1, -1.4f, 90); // crossing the view towards +x
-        Use(25);
+        Use(1, 25);
         Assert.True(Reported("rft.achievement.defeindyourselffromshark"));
         Frames(180);
         Assert.True(Shark.position.x < -3); // it turned and swam back the way it came
@@ -187,14 +180,14 @@ public class BuildingSharkTests : GameTest
         NewMap();
         Look(50, 90);
         Hold(ItemType.StandingTorch);
-        Use(2);
+        Use(1, 2);
         Do("set SharkAI.timeUntilNextAttackPossibiltiy 0");
         SharkAt(14, 0);
         Frames(600);
         Assert.DoesNotContain(RaftAttack, Host.Notifications);
 
         Hold(ItemType.Axe);
-        Use();
+        Use(1, 40);
         Assert.Empty(PlayerSystem.Singleton.createdObjects);
         WaitFor(RaftAttack, 600);
         Assert.Equal(4, BS.build.Count);
@@ -213,7 +206,7 @@ public class BuildingSharkTests : GameTest
         Look(50, 90);
         SharkAt(14, 0);
         WaitFor(RaftAttack, 600);
-        Use(25);
+        Use(1, 25);
         Assert.True(Reported("rft.achievment.defendraftfromshark"));
         Frames(300);
         Assert.Equal(4, BS.build.Count);

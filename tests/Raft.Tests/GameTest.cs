@@ -61,6 +61,14 @@ public abstract class GameTest : IDisposable
         "call DefaultButtonHandler[CreateMap].OnClicked",
         "frames 30");
 
+    // USE pressed, held for `hold` frames and released, then `after` frames.
+    protected void Use(int hold = 1, int after = 0)
+    {
+        Do("call UIGamePlayMain.Clicked_UseItemDown", "frames " + hold, "call UIGamePlayMain.Clicked_UseItemUp");
+        if (after > 0)
+            Frames(after);
+    }
+
     protected static void Give(ItemType type, int count) => InventorySystem.Singleton.addItem(type, count, true);
 
     protected static int Count(ItemType type) => InventorySystem.Singleton.getItemCount(type);

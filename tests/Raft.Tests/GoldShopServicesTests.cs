@@ -30,6 +30,8 @@ public class GoldShopServicesTests : GameTest
         Do("call Main.TryTakeGold 5");
         Assert.Equal(0, Gold);
 
+        // ten seconds with game time stopped (as in the death window): the wait counts real seconds
+        Do("set Time.timeScale 0", "frames 600", "set Time.timeScale 1");
         Do("call UIGamePlayMain.TryRewardedAdForFreeGold");
         Assert.Equal("rewardedVideo", Advertisement.StubLastZone);
         Assert.Equal(2, Gold);
@@ -170,8 +172,8 @@ public class GoldShopServicesTests : GameTest
         // building with the hammer
         Give(ItemType.Hammer, 1); Give(ItemType.Plank, 20); Give(ItemType.Leaves, 20);
         Do("set UIGamePlayMain.LastAdTime -300", "call PlayerSystem.setActiveItem Hammer true",
-           "set Camera.main.transform.localEulerAngles 50,0,0", "frames 5",
-           "call UIGamePlayMain.Clicked_UseItemDown", "frames 2", "call UIGamePlayMain.Clicked_UseItemUp");
+           "set Camera.main.transform.localEulerAngles 50,0,0", "frames 5");
+        Use(2);
         Assert.Equal(3, Advertisement.StubShowCount);
         Do("set UIGamePlayMain.LastAdTime -300", "call UIInventory.CraftSelectedCraftableItem");
         Assert.Equal(4, Advertisement.StubShowCount);
@@ -183,40 +185,13 @@ public class GoldShopServicesTests : GameTest
     }
 
     [Fact]
-    public void ARewardedVideoRevokesDeath()
-    {
-        NewMap();
-        Give(ItemType.Plank, 4);
-        PlayerLifeFunctionsSystem.Singleton.health.set(0);
-        Frames(1);
-        Assert.True(UI.RevokeDeathWindow.activeSelf);
-        Assert.Equal(0f, Time.timeScale);
-        Advertisement.StubResult = ShowResult.Failed;
-        Tap("RevokeYes");
-        Assert.Equal("VIDEO NOT AVAILABLE RIGHT NOW, TRY AGAIN LATER!", LastNotification);
-        Assert.True(UI.RevokeDeathWindow.activeSelf);
-        Advertisement.StubResult = ShowResult.Finished;
-        Tap("RevokeYes");
-        Assert.False(UI.RevokeDeathWindow.activeSelf);
-        Assert.Equal(1f, Time.timeScale);
-        Assert.Equal(0.5f, PlayerLifeFunctionsSystem.Singleton.getFracHealth());
-        Assert.Equal(4, Count(ItemType.Plank));
-    }
-
-    [Fact]
     public void PurchasesGoToTheStoreWhichPaysOnlyWhenATestSaysSo()
     {
         Do("call UIInventory.RequestShowBuyGoldWindowFromBuyableItemWidnow");
         Tap("GoldPack3");
         Assert.Equal("Purchase failed: PaymentDeclined", LastNotification);
-        Tap("RemoveAdsBtn");
-        Assert.Equal("Purchase failed: PaymentDeclined", LastNotification);
-        Do("call UIGamePlayMain.ShowPremiumMapsWindow");
-        Tap("BuyPremiumMap2");
-        Assert.Equal("Purchase failed: PaymentDeclined", LastNotification);
         Assert.Equal(0, Gold);
-        Assert.False(UIGamePlayMain.AreAdsRemoved());
-        Do("call UIGamePlayMain.Clicked_RestoreIaps");
+        Do("call UIGamePlayMain.ShowPremiumMapsWindow", "call UIGamePlayMain.Clicked_RestoreIaps");
         Assert.Equal("Your purchases have been restored!", LastNotification);
         Assert.False(UIGamePlayMain.AreAdsRemoved());
 

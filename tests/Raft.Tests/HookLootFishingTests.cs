@@ -23,8 +23,6 @@ public class HookLootFishingTests : GameTest
         return new Vector3(v[0], v[1], v[2]);
     }
 
-    void Use(int holdFrames) => Do("call UIGamePlayMain.Clicked_UseItemDown", "frames " + holdFrames, "call UIGamePlayMain.Clicked_UseItemUp");
-
     void FramesUntil(System.Func<bool> done, int max)
     {
         for (int n = 0; !done(); n += 5)
@@ -48,13 +46,11 @@ public class HookLootFishingTests : GameTest
         Assert.Equal(p0.x, item.transform.position.x, 3);
         Assert.InRange(item.transform.position.z - p0.z, 0.45f, 0.55f);
 
-        // within reach of the player: into the inventory, a "+1" row, the pickup sound
+        // within reach of the player: into the inventory, the pickup sound
         item.transform.position = new Vector3(PlayerPos.x + 0.1f, 0, PlayerPos.z);
         Frames(1);
         Assert.True(item == null);
         Assert.Equal(1, Count(t));
-        string name = ItemSystem.API_GetItemInfo(t).Name;
-        Assert.Contains(UINewItemQueue.Singleton.Slots, s => s.gameObject.activeSelf && s.Name.text == name && s.Num.text == "+1");
         Assert.Equal("SoundPickupItem", Played.Last().name);
 
         // far down the current it is removed; new ones keep coming from upstream

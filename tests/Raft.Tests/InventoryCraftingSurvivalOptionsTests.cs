@@ -166,7 +166,7 @@ public class InventoryCraftingSurvivalOptionsTests : GameTest
         Assert.Equal("False", Get("UIGamePlayMain.RevokeDeathWindow.activeSelf"));
         Assert.Equal(1f, Time.timeScale);
         Assert.Equal(5, Count(ItemType.Plank));
-        Assert.True(PlayerLifeFunctionsSystem.Singleton.health.cur > 49);
+        Assert.Equal(0.5f, PlayerLifeFunctionsSystem.Singleton.getFracHealth(), 3);
         AssertNoException();
     }
 

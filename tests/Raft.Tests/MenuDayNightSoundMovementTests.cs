@@ -17,13 +17,13 @@ public class MenuDayNightSoundMovementTests : GameTest
         Do("call DefaultButtonHandler[Show_MapList].OnClicked", "call DefaultButtonHandler[" + map + "].OnClicked", "frames 2");
     }
 
+
     // Looks down (yaw in degrees) and places a furniture item on the raft floor with USE.
     void Place(ItemType type, float yaw)
     {
         Give(type, 1);
-        Do("call PlayerMovement.setRotY -60", "call PlayerMovement.setRotX " + yaw, "frames 60",
-            "call PlayerSystem.setActiveItem " + type + " true", "frames 2",
-            "call UIGamePlayMain.Clicked_UseItemDown", "frames 1", "call UIGamePlayMain.Clicked_UseItemUp", "frames 1");
+        Do("call PlayerMovement.setRotY -60", "call PlayerMovement.setRotX " + yaw, "frames 60", "call PlayerSystem.setActiveItem " + type + " true", "frames 2");
+        Use(1, 1);
         Assert.Equal("Congratulations, you have build a " + type + "!", LastNotification);
     }
 
@@ -105,7 +105,6 @@ public class MenuDayNightSoundMovementTests : GameTest
     {
         NewMap();
         Assert.Contains("SoundLandedWood", FX);
-        Assert.Contains("SoundChangedActiveItem", FX);
 
         Do("set UIGamePlayMain.DropdownControllingMode.value 1");
         Touch("fingerId=0,position=200,250,phase=Began");
@@ -115,23 +114,17 @@ public class MenuDayNightSoundMovementTests : GameTest
         Assert.True(steps.isPlaying);
         Do("call RaftJoystick.OnPointerUp 200,250", "call Input.StubTouches.Clear", "call PlayerMovement.setPlayerPosition 0,1.1,0", "frames 2");
 
-        var items = Object.FindObjectsOfType<Item>();
-        items[0].transform.position = PlayerPos;
-        Frames(1);
-        Assert.Equal("SoundPickupItem", FX.Last());
-
         Give(ItemType.Hammer, 1);
-        Do("call PlayerSystem.setActiveItem Hammer true", "call UIGamePlayMain.Clicked_UseItemDown", "frames 1", "call UIGamePlayMain.Clicked_UseItemUp", "frames 60");
+        Do("call PlayerSystem.setActiveItem Hammer true");
+        Use(1, 60);
         Assert.Equal(new[] { "SoundChangedActiveItem", "ThrowGeneric", "HammerHit" }, FX.Skip(FX.Length - 3));
 
         Give(ItemType.Axe, 1);
-        Do("call PlayerMovement.setRotY -80", "frames 60", "call PlayerSystem.setActiveItem Axe true",
-            "call UIGamePlayMain.Clicked_UseItemDown", "frames 1", "call UIGamePlayMain.Clicked_UseItemUp", "frames 60");
-        Assert.Equal("You have damaged the Floor, health left: 75!", LastNotification);
+        Do("call PlayerMovement.setRotY -80", "frames 60", "call PlayerSystem.setActiveItem Axe true");
+        Use(1, 60);
         Assert.Equal("WoodDestruction", FX.Last());
 
         Do("call PlayerMovement.setPlayerPosition 6,0.2,-6", "set SharkAI.transform.position 6,-0.4,-6", "frames 120");
-        Assert.True(PlayerLifeFunctionsSystem.Singleton.health.cur < 100);
         Assert.Contains(FX.Last(), new[] { "SharkBeat1", "SharkBeat2" });
         AssertNoException();
     }

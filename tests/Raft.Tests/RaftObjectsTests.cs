@@ -23,7 +23,6 @@ public class RaftObjectsTests : GameTest
 
     void Look(int x, int y) => Do("call PlayerMovement.setRotX " + x, "call PlayerMovement.setRotY " + y, "frames 60");
 
-    void Use() => Do("call UIGamePlayMain.Clicked_UseItemDown", "frames 1", "call UIGamePlayMain.Clicked_UseItemUp");
 
     void Hold(ItemType t) => Do("call PlayerSystem.setActiveItem " + t);
 

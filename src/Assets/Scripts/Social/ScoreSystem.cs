@@ -102,7 +102,10 @@ public class ScoreSystem : ISystem
 
     public void Auth()
     {
-        if (Social.localUser.authenticated) { FetchAchievments(); } else { AuthGameCenter(); }
+        if (Social.localUser.authenticated)
+            FetchAchievments();
+        else
+            AuthGameCenter();
     }
 
     static void FetchAchievments()
@@ -224,6 +227,9 @@ public class ScoreSystem : ISystem
     public static void ReportFinishedAchievment(GameAchievment ach)
     {      
         string id = GetAchievmentIdFromName(ach);
-        if (!IsAchievmentIdCompleted(id)) { Social.ReportProgress(id, 100, Singleton.load); FlagAchievmentCompleted(id); }
+        if (IsAchievmentIdCompleted(id))
+            return;
+        Social.ReportProgress(id, 100, Singleton.load);
+        FlagAchievmentCompleted(id);
     }
 }

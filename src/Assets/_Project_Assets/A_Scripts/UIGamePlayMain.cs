@@ -704,7 +704,7 @@ public class UIGamePlayMain : IUIController{
 	}
 
 	public void RewardAd_Callback_Sleeping(ShowResult result){
-		lastRewardedAdTime = Time.time;
+		lastRewardedAdTime = Time.realtimeSinceStartup;
 		if (result == ShowResult.Finished) {
 			StartSleeping ();
 		} else if (result == ShowResult.Skipped) {
@@ -991,7 +991,7 @@ public class UIGamePlayMain : IUIController{
 	/// FreeGold adds
 	/// </summary>
 	public void RewardAd_Callback_FreeGold(ShowResult result){
-		lastRewardedAdTime = Time.time;
+		lastRewardedAdTime = Time.realtimeSinceStartup;
 		if (result == ShowResult.Finished) {
 			Main.GiveGold (2);
 		} else if (result == ShowResult.Skipped) {
