@@ -4,15 +4,14 @@ using System.Collections.Generic;
 
 namespace UnityEngine.Purchasing
 {
-    public enum ProductType { Consumable, NonConsumable, Subscription }
-    public enum PurchaseProcessingResult { Complete, Pending }
-    public enum PurchaseFailureReason { PurchasingUnavailable, ExistingPurchasePending, ProductUnavailable, SignatureInvalid, UserCancelled, PaymentDeclined, DuplicateTransaction, Unknown }
-    public enum InitializationFailureReason { PurchasingUnavailable, NoProductsAvailable, AppNotKnown }
+    public enum ProductType { Consumable, NonConsumable }
+    public enum PurchaseProcessingResult { Complete }
+    public enum PurchaseFailureReason { PaymentDeclined }
+    public enum InitializationFailureReason { }
 
     public interface IStoreListener
     {
         void OnInitialized(IStoreController controller, IExtensionProvider extensions);
-        void OnInitializeFailed(InitializationFailureReason error);
         PurchaseProcessingResult ProcessPurchase(PurchaseEventArgs e);
         void OnPurchaseFailed(Product product, PurchaseFailureReason reason);
     }

@@ -35,14 +35,12 @@ namespace UnityEngine.UI
     {
         [Serializable] public class SliderEvent : UnityEvent<float> { }
         public SliderEvent onValueChanged = new SliderEvent();
-        [SerializeField] float m_MinValue, m_MaxValue = 1f, m_Value;
-        public float minValue { get { return m_MinValue; } set { m_MinValue = value; Set(m_Value); } }
-        public float maxValue { get { return m_MaxValue; } set { m_MaxValue = value; Set(m_Value); } }
+        [SerializeField] float m_Value;
         public float value { get { return m_Value; } set { Set(value); } }
 
         void Set(float v)
         {
-            v = Mathf.Clamp(v, m_MinValue, m_MaxValue);
+            v = Mathf.Clamp01(v);
             if (v == m_Value) return;
             m_Value = v;
             onValueChanged.Invoke(v);

@@ -15,7 +15,6 @@ namespace UnityEngine.EventSystems
                 if (s_Current == null) s_Current = new GameObject("EventSystem").AddComponent<EventSystem>();
                 return s_Current;
             }
-            set { s_Current = value; }
         }
 
         void Awake() { if (enabled) s_Current = this; }
@@ -34,8 +33,7 @@ namespace UnityEngine.EventSystems
                 hits.Add((key, g.gameObject));
             }
             hits.Sort((a, b) => Compare(b.key, a.key));
-            for (int i = 0; i < hits.Count; i++)
-                raycastResults.Add(new RaycastResult { gameObject = hits[i].go, depth = hits.Count - i });
+            foreach (var h in hits) raycastResults.Add(new RaycastResult { gameObject = h.go });
         }
 
         static bool GroupsBlock(Transform t)
@@ -69,8 +67,6 @@ namespace UnityEngine.EventSystems
     public struct RaycastResult
     {
         public GameObject gameObject;
-        public float distance;
-        public int depth;
     }
 
     public class EventTrigger : MonoBehaviour { }

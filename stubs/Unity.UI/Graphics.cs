@@ -5,7 +5,6 @@ namespace UnityEngine
     {
         Color color = Color.white;
         public void SetColor(Color c) { color = c; }
-        public Color GetColor() { return color; }
         public void SetAlpha(float a) { color.a = a; }
         public float GetAlpha() { return color.a; }
     }

@@ -23,10 +23,8 @@ namespace UnityEngine
         public static bool operator !=(Object a, Object b) => !(a == b);
         public static implicit operator bool(Object o) => Alive(o);
 
-        public static T Instantiate<T>(T original) where T : Object => StubPlayer.Clone(original, null, null, null);
-        public static T Instantiate<T>(T original, Transform parent) where T : Object => StubPlayer.Clone(original, parent, null, null);
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object => StubPlayer.Clone(original, null, position, rotation);
-        public static void Destroy(Object obj, float t = 0f) => StubPlayer.QueueDestroy(obj, t);
+        public static T Instantiate<T>(T original) where T : Object => StubPlayer.Clone(original);
+        public static void Destroy(Object obj) => StubPlayer.QueueDestroy(obj);
 
         public static T FindObjectOfType<T>() where T : Object { var a = FindObjectsOfType<T>(); return a.Length > 0 ? a[0] : null; }
         public static T[] FindObjectsOfType<T>() where T : Object
@@ -50,7 +48,6 @@ namespace UnityEngine
         public string tag = "Untagged";
         public GameObject gameObject => this;
 
-        public GameObject() : this("New Game Object") { }
         public GameObject(string name)
         {
             this.name = name;
@@ -84,11 +81,10 @@ namespace UnityEngine
             var old = transform;
             t.gameObject = this;
             transform = t;
-            if ((object)old == null) { comps.Insert(0, t); t.StubAttached(); return; }
+            if ((object)old == null) { comps.Insert(0, t); return; }
             comps[comps.IndexOf(old)] = t;
             t.Replace(old);
             old.destroyed = true;
-            t.StubAttached();
         }
 
         internal Component Attach(Type type)
@@ -107,8 +103,6 @@ namespace UnityEngine
         public Component AddComponent(Type type)
         {
             var c = Attach(type);
-            if (c is Transform) return c;
-            c.StubAttached();
             if (c is MonoBehaviour mb) StubPlayer.Apply(mb);
             return c;
         }
@@ -118,23 +112,20 @@ namespace UnityEngine
         public Component GetComponent(Type type) { foreach (var c in comps) if (type.IsInstanceOfType(c)) return c; return null; }
         public Component[] GetComponents(Type type) => comps.FindAll(type.IsInstanceOfType).ToArray();
         public T[] GetComponents<T>() { var r = new List<T>(); foreach (var c in comps) if (c is T t) r.Add(t); return r.ToArray(); }
-        public T GetComponentInChildren<T>(bool includeInactive = false) { var a = GetComponentsInChildren<T>(includeInactive); return a.Length > 0 ? a[0] : default; }
-        public T[] GetComponentsInChildren<T>(bool includeInactive = false)
+        public T[] GetComponentsInChildren<T>(bool includeInactive)
         {
             var r = new List<T>();
-            Collect(transform, r, includeInactive);
+            Collect(transform, r);
             return r.ToArray();
         }
-        static void Collect<T>(Transform t, List<T> r, bool inactive)
+        static void Collect<T>(Transform t, List<T> r)
         {
-            if (!inactive && !t.gameObject.activeInHierarchy) return;
             foreach (var c in t.gameObject.comps) if (c is T x) r.Add(x);
-            foreach (var ch in t.children) Collect(ch, r, inactive);
+            foreach (var ch in t.children) Collect(ch, r);
         }
 
         public void SendMessage(string methodName) => SendMessage(methodName, null, SendMessageOptions.RequireReceiver);
-        public void SendMessage(string methodName, SendMessageOptions options) => SendMessage(methodName, null, options);
-        public void SendMessage(string methodName, object value, SendMessageOptions options = SendMessageOptions.RequireReceiver)
+        public void SendMessage(string methodName, object value, SendMessageOptions options)
         {
             if (!activeInHierarchy) return;
             bool got = false;
@@ -145,15 +136,8 @@ namespace UnityEngine
 
         public static GameObject Find(string name)
         {
-            var parts = name.Trim('/').Split('/');
             foreach (var g in StubPlayer.all)
-            {
-                if (!g.InScene || g.name != parts[parts.Length - 1] || !g.activeInHierarchy) continue;
-                var t = g.transform.parentT;
-                int i = parts.Length - 2;
-                for (; i >= 0 && (object)t != null && t.name == parts[i]; i--) t = t.parentT;
-                if (i < 0 && (!name.StartsWith("/") || (object)t == null)) return g;
-            }
+                if (g.InScene && g.name == name && g.activeInHierarchy) return g;
             return null;
         }
     }

@@ -14,29 +14,23 @@ namespace UnityEngine
         public static float timeScale { get; set; } = 1f;
         public static float deltaTime { get; private set; }
         public static float smoothDeltaTime => deltaTime;
-        public static float unscaledDeltaTime { get; private set; }
-        public static float time => (float)timeD;
-        public static float unscaledTime => (float)real;
         public static float realtimeSinceStartup => (float)real;
-        public static float fixedDeltaTime { get; set; } = 0.02f;
         public static int frameCount { get; private set; }
 
         internal static void StubAdvance()
         {
             frameCount++;
-            unscaledDeltaTime = 1f / 60f;
-            deltaTime = unscaledDeltaTime * timeScale;
+            deltaTime = 1f / 60f * timeScale;
             timeD += deltaTime;
             real += 1.0 / 60.0;
         }
-        internal static void StubReset() { timeD = real = 0; timeScale = 1f; deltaTime = unscaledDeltaTime = 0; frameCount = 0; }
+        internal static void StubReset() { timeD = real = 0; timeScale = 1f; deltaTime = 0; frameCount = 0; }
     }
 
     public static class Random
     {
         static System.Random rng = new System.Random(12345);
         public static void InitState(int seed) => rng = new System.Random(seed);
-        public static float value => (float)rng.NextDouble();
         public static float Range(float min, float max) => min + (max - min) * (float)rng.NextDouble();
         public static int Range(int min, int max) => max <= min ? min : rng.Next(min, max);
         public static float RandomRange(float min, float max) => Range(min, max);
@@ -84,9 +78,6 @@ namespace UnityEngine
         public static void SetInt(string key, int value) => Set(key, value);
         public static void SetFloat(string key, float value) => Set(key, value);
         public static void SetString(string key, string value) => Set(key, value ?? "");
-        public static bool HasKey(string key) => Prefs.ContainsKey(key);
-        public static void DeleteKey(string key) { Prefs.Remove(key); Save(); }
-        public static void DeleteAll() { Prefs.Clear(); Save(); }
     }
 
     public static class Application
@@ -112,12 +103,11 @@ namespace UnityEngine
     {
         static string Str(object m) => m?.ToString() ?? "Null";
         public static void Log(object message) => StubPlayer.Log(Str(message));
-        public static void LogWarning(object message) => StubPlayer.Log("Warning: " + Str(message));
         public static void LogError(object message) => StubPlayer.Log("Error: " + Str(message));
         public static void LogException(Exception exception) => StubPlayer.Log("Exception: " + exception);
     }
 
-    public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
+    public enum TouchPhase { Began, Moved, Ended, Canceled }
 
     public struct Touch
     {
@@ -128,39 +118,27 @@ namespace UnityEngine
 
     public static class Input
     {
-        static readonly HashSet<KeyCode> down = new HashSet<KeyCode>(), held = new HashSet<KeyCode>();
-        static readonly bool[] mDown = new bool[3], mHeld = new bool[3], mUp = new bool[3];
+        static readonly HashSet<KeyCode> down = new HashSet<KeyCode>();
+        static readonly bool[] mDown = new bool[3], mUp = new bool[3];
         public static readonly List<Touch> StubTouches = new List<Touch>();
-        public static readonly Dictionary<string, float> StubAxes = new Dictionary<string, float>();
 
         public static Vector3 mousePosition { get; set; }
         public static bool GetKeyDown(KeyCode key) => down.Contains(key);
-        public static bool GetKey(KeyCode key) => held.Contains(key);
         public static bool GetMouseButtonDown(int button) => mDown[button];
         public static bool GetMouseButtonUp(int button) => mUp[button];
-        public static bool GetMouseButton(int button) => mHeld[button];
         public static Touch[] touches => StubTouches.ToArray();
         public static int touchCount => StubTouches.Count;
-        public static Touch GetTouch(int index) => StubTouches[index];
-        public static float GetAxis(string axisName) => StubAxes.TryGetValue(axisName, out var v) ? v : 0f;
 
-        public static void StubPressKey(KeyCode key) { down.Add(key); held.Add(key); }
-        public static void StubMouseButton(int button, bool isDown)
-        {
-            if (isDown) mDown[button] = mHeld[button] = true;
-            else { mUp[button] = true; mHeld[button] = false; }
-        }
-        public static void StubEndFrame() { down.Clear(); held.Clear(); Array.Clear(mDown); Array.Clear(mUp); }
-        internal static void StubReset() { StubEndFrame(); Array.Clear(mHeld); mousePosition = Vector3.zero; StubTouches.Clear(); StubAxes.Clear(); }
+        public static void StubPressKey(KeyCode key) => down.Add(key);
+        public static void StubMouseButton(int button, bool isDown) { if (isDown) mDown[button] = true; else mUp[button] = true; }
+        public static void StubEndFrame() { down.Clear(); Array.Clear(mDown); Array.Clear(mUp); }
+        internal static void StubReset() { StubEndFrame(); mousePosition = Vector3.zero; StubTouches.Clear(); }
     }
 
     public enum KeyCode
     {
-        None = 0, Backspace = 8, Tab = 9, Return = 13, Escape = 27, Space = 32,
         Alpha0 = 48, Alpha1, Alpha2, Alpha3, Alpha4, Alpha5, Alpha6, Alpha7, Alpha8, Alpha9,
         A = 97, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z,
-        UpArrow = 273, DownArrow, RightArrow, LeftArrow,
-        F1 = 282, F2, F3, F4, F5, F6, F7, F8, F9, F10, F11, F12,
-        RightShift = 303, LeftShift = 304, Mouse0 = 323, Mouse1, Mouse2
+        F1 = 282, F2, F3, F4, F5, F6, F7, F8, F9, F10, F11, F12
     }
 }

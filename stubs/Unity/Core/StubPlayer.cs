@@ -16,7 +16,7 @@ namespace UnityEngine
         internal static readonly List<Inv> invokes = new List<Inv>();
         internal static readonly List<Coroutine> coroutines = new List<Coroutine>();
         static readonly List<MonoBehaviour> startQueue = new List<MonoBehaviour>();
-        static readonly List<(Object obj, double at)> destroyQueue = new List<(Object, double)>();
+        static readonly List<Object> destroyQueue = new List<Object>();
         const BindingFlags Members = BindingFlags.DeclaredOnly | BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
 
         public static event Action<string> OnLog;
@@ -32,8 +32,6 @@ namespace UnityEngine
             Application.StubQuitRequested = false; Application.StubLastOpenedURL = null;
             Physics.StubResetHook();
         }
-
-        public static void Frames(int n) { for (int i = 0; i < n; i++) Frame(); }
 
         public static void Frame()
         {
@@ -59,13 +57,8 @@ namespace UnityEngine
             for (int i = 0; i < n && i < behaviours.Count; i++) { var mb = behaviours[i]; if (mb.live && mb.late != null) try { mb.late(); } catch (Exception e) { Debug.LogException(e); } }
             for (int i = 0; i < n && i < behaviours.Count; i++) { var mb = behaviours[i]; if (mb.live && mb.gui != null) try { mb.gui(); } catch (Exception e) { Debug.LogException(e); } }
             Input.StubEndFrame();
-            for (int i = 0; i < destroyQueue.Count; i++)
-            {
-                if (destroyQueue[i].at > Time.timeD) continue;
-                var o = destroyQueue[i].obj;
-                destroyQueue.RemoveAt(i--);
-                Kill(o);
-            }
+            for (int i = 0; i < destroyQueue.Count; i++) Kill(destroyQueue[i]);
+            destroyQueue.Clear();
             all.RemoveAll(g => g.destroyed);
             behaviours.RemoveAll(b => b.destroyed);
         }
@@ -159,7 +152,7 @@ namespace UnityEngine
                 Debug.LogError("Coroutine couldn't be started because the the game object '" + mb.name + "' is inactive!");
                 return null;
             }
-            var c = new Coroutine { owner = mb, root = routine, frame = Time.frameCount };
+            var c = new Coroutine { owner = mb, frame = Time.frameCount };
             c.stack.Push(routine);
             coroutines.Add(c);
             Advance(c);
@@ -179,7 +172,6 @@ namespace UnityEngine
                 if (y is IEnumerator nested) { c.stack.Push(nested); continue; }
                 if (y is Coroutine yc && yc.done) continue;
                 c.wait = y;
-                if (y is WaitForSeconds w) c.until = Time.timeD + w.seconds;
                 return;
             }
             foreach (var w in coroutines.ToArray())
@@ -193,14 +185,14 @@ namespace UnityEngine
                 var c = coroutines[i];
                 if (c.done || c.frame == Time.frameCount) continue;
                 if (!c.owner || !c.owner.gameObject.activeInHierarchy) { c.done = true; continue; }
-                if (c.wait is WaitForSeconds && Time.timeD < c.until || c.wait is Coroutine o && !o.done) continue;
+                if (c.wait is Coroutine o && !o.done) continue;
                 c.frame = Time.frameCount;
                 Advance(c);
             }
             coroutines.RemoveAll(c => c.done);
         }
 
-        internal static void QueueDestroy(Object o, float t) { if (o) destroyQueue.Add((o, Time.timeD + t)); }
+        internal static void QueueDestroy(Object o) { if (o) destroyQueue.Add(o); }
 
         static void Kill(Object o)
         {
@@ -225,11 +217,10 @@ namespace UnityEngine
                 if (mb.awoken) Send(mb, "OnDestroy", null);
             }
             c.destroyed = true;
-            c.StubDestroyed();
         }
 
         // Instantiate: clone hierarchy, components and their serialized fields, references into the hierarchy remapped.
-        internal static T Clone<T>(T original, Transform parent, Vector3? position, Quaternion? rotation) where T : Object
+        internal static T Clone<T>(T original) where T : Object
         {
             GameObject src = original as GameObject ?? (original as Component)?.gameObject;
             if (src == null) return (T)original.StubCopy();
@@ -242,9 +233,7 @@ namespace UnityEngine
                     CopyFields(sc, kv.Value, map, 0);
                     if (sc is Behaviour b) ((Behaviour)kv.Value).enabledSelf = b.enabledSelf;
                 }
-            if (parent != null) root.transform.Link(parent);
-            else { root.transform.localPosition = position ?? src.transform.position; root.transform.localRotation = rotation ?? src.transform.rotation; }
-            foreach (var v in map.Values) if (v is Component c && !(c is Transform)) c.StubAttached();
+            root.transform.localPosition = src.transform.position; root.transform.localRotation = src.transform.rotation;
             Refresh(root);
             return (T)map[original];
         }
@@ -271,7 +260,7 @@ namespace UnityEngine
             {
                 bool engine = t.Assembly.GetName().Name.StartsWith("UnityEngine");
                 foreach (var f in t.GetFields(Members))
-                    if (!f.IsInitOnly && !f.IsDefined(typeof(NonSerializedAttribute), false) && (engine || f.IsPublic || f.IsDefined(typeof(SerializeField), false))) l.Add(f);
+                    if (!f.IsInitOnly && (engine || f.IsPublic || f.IsDefined(typeof(SerializeField), false))) l.Add(f);
             }
             return fields[type] = l.ToArray();
         }
@@ -294,7 +283,6 @@ namespace UnityEngine
                         r = Delegate.Combine(r, x.Target is Object t && map.TryGetValue(t, out var nt) ? Delegate.CreateDelegate(x.GetType(), nt, x.Method) : x);
                     return r;
                 case Array a:
-                    if (a.Rank != 1) return a.Clone();
                     var arr = Array.CreateInstance(a.GetType().GetElementType(), a.Length);
                     for (int i = 0; i < a.Length; i++) arr.SetValue(CopyValue(a.GetValue(i), map, depth), i);
                     return arr;

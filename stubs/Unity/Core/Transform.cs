@@ -24,7 +24,7 @@ namespace UnityEngine
             get => parentT == null ? lr : parentT.rotation * lr;
             set => lr = parentT == null ? value : Quaternion.Inverse(parentT.rotation) * value;
         }
-        public Vector3 eulerAngles { get => rotation.eulerAngles; set => rotation = Quaternion.Euler(value); }
+        public Vector3 eulerAngles => rotation.eulerAngles;
         public Vector3 lossyScale => parentT == null ? ls : Vector3.Scale(parentT.lossyScale, ls);
         public Vector3 forward => rotation * Vector3.forward;
         public Vector3 right => rotation * Vector3.right;
@@ -37,7 +37,6 @@ namespace UnityEngine
             return Div(Quaternion.Inverse(lr) * (p - lp), ls);
         }
         public Vector3 TransformDirection(Vector3 d) => rotation * d;
-        public Vector3 InverseTransformDirection(Vector3 d) => Quaternion.Inverse(rotation) * d;
         static float Div(float a, float b) => b == 0 ? 0 : a / b;
         static Vector3 Div(Vector3 a, Vector3 b) => new Vector3(Div(a.x, b.x), Div(a.y, b.y), Div(a.z, b.z));
 
@@ -71,13 +70,7 @@ namespace UnityEngine
         public int GetChildCount() => children.Count;
         public Transform GetChild(int index) => children[index];
         public Transform FindChild(string name) => Find(name);
-        public Transform Find(string name)
-        {
-            Transform t = this;
-            foreach (var part in name.Split('/'))
-                if ((t = t.children.Find(c => c.name == part)) == null) return null;
-            return t;
-        }
+        public Transform Find(string name) => children.Find(c => c.name == name);
         public int GetSiblingIndex() => parentT == null ? 0 : parentT.children.IndexOf(this);
         public void SetSiblingIndex(int index)
         {
@@ -87,37 +80,26 @@ namespace UnityEngine
             l.Insert(Mathf.Clamp(index, 0, l.Count), this);
         }
 
-        public void Rotate(float x, float y, float z, Space relativeTo = Space.Self) => Rotate(Quaternion.Euler(x, y, z), relativeTo);
-        public void Rotate(Vector3 eulers, Space relativeTo = Space.Self) => Rotate(Quaternion.Euler(eulers), relativeTo);
-        public void Rotate(Vector3 axis, float angle, Space relativeTo = Space.Self) => Rotate(Quaternion.AngleAxis(angle, axis), relativeTo);
-        void Rotate(Quaternion q, Space s)
-        {
-            if (s == Space.Self) lr = (lr * q).Normalized();
-            else rotation = (q * rotation).Normalized();
-        }
+        public void Rotate(float x, float y, float z) => lr = (lr * Quaternion.Euler(x, y, z)).Normalized();
         public void RotateAround(Vector3 point, Vector3 axis, float angle)
         {
             var q = Quaternion.AngleAxis(angle, axis);
             position = point + q * (position - point);
             rotation = (q * rotation).Normalized();
         }
-        public void LookAt(Transform target) => LookAt(target.position, Vector3.up);
-        public void LookAt(Transform target, Vector3 worldUp) => LookAt(target.position, worldUp);
-        public void LookAt(Vector3 worldPosition) => LookAt(worldPosition, Vector3.up);
-        public void LookAt(Vector3 worldPosition, Vector3 worldUp)
+        public void LookAt(Vector3 worldPosition)
         {
             var d = worldPosition - position;
-            if (d != Vector3.zero) rotation = Quaternion.LookRotation(d, worldUp);
+            if (d != Vector3.zero) rotation = Quaternion.LookRotation(d, Vector3.up);
         }
-        public void Translate(float x, float y, float z, Space relativeTo = Space.Self) => Translate(new Vector3(x, y, z), relativeTo);
-        public void Translate(Vector3 translation, Space relativeTo = Space.Self) => position += relativeTo == Space.Self ? TransformDirection(translation) : translation;
+        public void Translate(float x, float y, float z) => position += TransformDirection(new Vector3(x, y, z));
     }
 
     public class RectTransform : Transform
     {
         public Vector2 sizeDelta = new Vector2(100, 100);
         public Vector2 pivot = new Vector2(0.5f, 0.5f);
-        public Vector2 anchoredPosition { get => localPosition; set => localPosition = new Vector3(value.x, value.y, localPosition.z); }
+        public Vector2 anchoredPosition { set => localPosition = new Vector3(value.x, value.y, localPosition.z); }
         public Rect rect => new Rect(-pivot.x * sizeDelta.x, -pivot.y * sizeDelta.y, sizeDelta.x, sizeDelta.y);
         internal override void CopyPose(Transform o)
         {

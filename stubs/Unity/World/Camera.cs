@@ -3,15 +3,15 @@ namespace UnityEngine
 {
     public static class Screen
     {
-        public static int width { get; set; } = 1280;
-        public static int height { get; set; } = 720;
-        public static float dpi { get; set; } = 326f;
+        public static int width { get; } = 1280;
+        public static int height { get; } = 720;
+        public static float dpi { get; } = 326f;
     }
 
     public class Camera : Behaviour
     {
         internal static Camera StubCached;
-        public float fieldOfView = 60f, nearClipPlane = 0.3f, farClipPlane = 1000f;
+        public float fieldOfView = 60f, nearClipPlane = 0.3f;
 
         public float aspect { get { return (float)Screen.width / Screen.height; } }
 

@@ -10,7 +10,7 @@ namespace UnityEngine
         static int level = 5;
         public static string[] names { get { return new[] { "Fastest", "Fast", "Simple", "Good", "Beautiful", "Fantastic" }; } }
         public static int GetQualityLevel() { return level; }
-        public static void SetQualityLevel(int index, bool applyExpensiveChanges = true) { level = Mathf.Clamp(index, 0, names.Length - 1); }
+        public static void SetQualityLevel(int index, bool applyExpensiveChanges) { level = Mathf.Clamp(index, 0, names.Length - 1); }
     }
 
     public static class SystemInfo
@@ -20,8 +20,6 @@ namespace UnityEngine
 
     public class AsyncOperation : CustomYieldInstruction
     {
-        public override bool keepWaiting { get { return false; } }
-        public bool isDone { get { return true; } }
     }
 
     public static class Resources
@@ -32,10 +30,7 @@ namespace UnityEngine
     // Reads a local path or file: URL at once; other schemes give an error. Done at once, so `yield return www` waits one frame.
     public class WWW : CustomYieldInstruction
     {
-        public byte[] bytes { get; private set; }
         public string error { get; private set; }
-        public bool isDone { get { return true; } }
-        public override bool keepWaiting { get { return false; } }
         Texture2D tex;
 
         public WWW(string url)
@@ -45,12 +40,11 @@ namespace UnityEngine
                 string path = url;
                 if (url.StartsWith("file:", StringComparison.OrdinalIgnoreCase)) path = new Uri(url).LocalPath;
                 else if (Regex.IsMatch(url, "^[A-Za-z][A-Za-z0-9+.-]+:")) throw new NotSupportedException("Unsupported URL scheme: " + url);
-                bytes = File.ReadAllBytes(path);
+                File.ReadAllBytes(path);
             }
             catch (Exception e)
             {
                 error = e.Message;
-                bytes = new byte[0];
             }
         }
 
@@ -58,11 +52,7 @@ namespace UnityEngine
         {
             get
             {
-                if (tex == null)
-                {
-                    tex = new Texture2D(8, 8);
-                    if (!tex.LoadImage(bytes)) tex.StubBytes = bytes;
-                }
+                if (tex == null) tex = new Texture2D(8, 8);
                 return tex;
             }
         }

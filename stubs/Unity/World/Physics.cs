@@ -31,11 +31,11 @@ namespace UnityEngine
         }
 
         // Slab test in the box's own frame; a ray starting inside (or behind) the box does not hit it.
-        public bool Ray(Vector3 o, Vector3 d, out float t, out Vector3 n)
+        public bool Ray(Vector3 o, Vector3 d, out float t)
         {
             float tmin = float.NegativeInfinity, tmax = float.PositiveInfinity;
             Vector3 p = o - c;
-            t = 0; n = Vector3.zero;
+            t = 0;
             for (int i = 0; i < 3; i++)
             {
                 float e = Vector3.Dot(u[i], p), f = Vector3.Dot(u[i], d);
@@ -45,7 +45,7 @@ namespace UnityEngine
                     continue;
                 }
                 float t1 = (-h[i] - e) / f, t2 = (h[i] - e) / f;
-                if (Mathf.Min(t1, t2) > tmin) { tmin = Mathf.Min(t1, t2); n = f > 0 ? -u[i] : u[i]; }
+                tmin = Mathf.Max(tmin, Mathf.Min(t1, t2));
                 tmax = Mathf.Min(tmax, Mathf.Max(t1, t2));
                 if (tmin > tmax) return false;
             }
@@ -131,7 +131,7 @@ namespace UnityEngine
 
     public class ControllerColliderHit
     {
-        public Vector3 normal, point, moveDirection;
+        public Vector3 normal, moveDirection;
         public Collider collider;
         public GameObject gameObject { get { return collider.gameObject; } }
     }
@@ -139,7 +139,6 @@ namespace UnityEngine
     public class CharacterController : Collider
     {
         public float height = 2f, radius = 0.5f, stepOffset = 0.3f;
-        public Vector3 center = Vector3.zero;
         public bool isGrounded { get; private set; }
         public Vector3 velocity { get; private set; }
 
@@ -149,7 +148,7 @@ namespace UnityEngine
             Vector3 s = transform.lossyScale;
             float r = radius * Mathf.Max(Mathf.Abs(s.x), Mathf.Abs(s.z));
             float hy = Mathf.Max(height * Mathf.Abs(s.y) * 0.5f, r);
-            return new StubBox(transform.position + Vector3.Scale(center, s), Quaternion.identity, new Vector3(r, hy, r));
+            return new StubBox(transform.position, Quaternion.identity, new Vector3(r, hy, r));
         }
 
         // Moves by motion; lands on top of a solid collider whose top the feet pass (or step up to) on the way.
@@ -182,7 +181,6 @@ namespace UnityEngine
                 var hit = new ControllerColliderHit
                 {
                     normal = Vector3.up,
-                    point = new Vector3(after.c.x, top, after.c.z),
                     moveDirection = motion.normalized,
                     collider = ground
                 };
@@ -194,11 +192,9 @@ namespace UnityEngine
 
     public struct RaycastHit
     {
-        public Vector3 point, normal;
+        public Vector3 point;
         public float distance;
         public Collider collider;
-        public Transform transform { get { return collider != null ? collider.transform : null; } }
-        public Rigidbody rigidbody { get { return collider != null ? collider.attachedRigidbody : null; } }
     }
 
     public static partial class Physics
@@ -223,11 +219,6 @@ namespace UnityEngine
             return false;
         }
 
-        public static bool Raycast(Ray ray, out RaycastHit hitInfo)
-        {
-            return Raycast(ray, out hitInfo, float.PositiveInfinity, DefaultRaycastLayers);
-        }
-
         public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance)
         {
             return Raycast(ray, out hitInfo, maxDistance, DefaultRaycastLayers);
@@ -243,9 +234,9 @@ namespace UnityEngine
             {
                 if ((layerMask & (1 << c.gameObject.layer)) == 0) continue;
                 var box = c.StubShape();
-                if (box == null || !box.Ray(ray.origin, d, out float t, out Vector3 n) || t > best) continue;
+                if (box == null || !box.Ray(ray.origin, d, out float t) || t > best) continue;
                 best = t;
-                hitInfo = new RaycastHit { point = ray.origin + d * t, normal = n, distance = t, collider = c };
+                hitInfo = new RaycastHit { point = ray.origin + d * t, distance = t, collider = c };
             }
             return hitInfo.collider != null;
         }
