@@ -32,8 +32,7 @@ public class CoreGameplay : MonoBehaviour
     [HideInInspector]
     public bool bIsPlayingFirstTime;
 
-    ISystem[] systems;
-    IUIController[] uiControllers;
+    ISystem[] all;
 
     void Awake()
     {
@@ -41,17 +40,16 @@ public class CoreGameplay : MonoBehaviour
         bIsPlayingFirstTime = PlayerPrefs.GetInt("played_before") == 0;
         PlayerPrefs.SetInt("played_before", 1);
 
-        // in the order their Init needs each other
-        systems = new ISystem[] { dataSystem, mainSystem, scoreSystem, mapSystem, inventorySystem, craftSystem, buildSystem, itemSystem, playerSystem, playerLifeFunctionsSystem, soundSystem };
-        uiControllers = new IUIController[] { uiInventory, uiGamePlayMain };
+        // the systems, then the UI controllers, in the order their Init needs each other
+        all = new ISystem[] { dataSystem, mainSystem, scoreSystem, mapSystem, inventorySystem, craftSystem, buildSystem, itemSystem, playerSystem, playerLifeFunctionsSystem, soundSystem, uiInventory, uiGamePlayMain };
+        SendToAll(s => s.Init());
+    }
 
-        foreach (ISystem s in systems)
+    void SendToAll(System.Action<ISystem> send)
+    {
+        foreach (ISystem s in all)
         {
-            s.Init();
-        }
-        foreach (IUIController c in uiControllers)
-        {
-            c.Init();
+            send(s);
         }
     }
 
@@ -67,56 +65,51 @@ public class CoreGameplay : MonoBehaviour
 
     public void SendToAll_OnMapLoaded()
     {
-        foreach (ISystem s in systems) s.OnMapLoaded();
-        foreach (IUIController c in uiControllers) c.OnMapLoaded();
+        SendToAll(s => s.OnMapLoaded());
     }
 
     public void SendToAll_OnSlotRegistered()
     {
-        foreach (ISystem s in systems) s.OnSlotRegistered();
-        foreach (IUIController c in uiControllers) c.OnSlotRegistered();
+        SendToAll(s => s.OnSlotRegistered());
     }
 
     public void SendToAll_OnChangedActiveItem()
     {
-        foreach (ISystem s in systems) s.OnChangedActiveItem();
-        foreach (IUIController c in uiControllers) c.OnChangedActiveItem();
+        SendToAll(s => s.OnChangedActiveItem());
     }
 
     public void SendToAll_OnMenuOpened()
     {
-        foreach (ISystem s in systems) s.OnMenuOpened();
-        foreach (IUIController c in uiControllers) c.OnMenuOpened();
+        SendToAll(s => s.OnMenuOpened());
     }
 
     public void SendToAll_OnMenuClosed()
     {
-        foreach (ISystem s in systems) s.OnMenuClosed();
-        foreach (IUIController c in uiControllers) c.OnMenuClosed();
+        SendToAll(s => s.OnMenuClosed());
     }
 
     public void SendToAll_OnUseBegin()
     {
-        foreach (ISystem s in systems) s.OnUseBegin();
+        SendToAll(s => s.OnUseBegin());
     }
 
     public void SendToAll_OnUseHeld(float holdTime)
     {
-        foreach (ISystem s in systems) s.OnUseHeld(holdTime);
+        SendToAll(s => s.OnUseHeld(holdTime));
     }
 
     public void SendToAll_OnUseEnd(float holdTime)
     {
-        foreach (ISystem s in systems) s.OnUseEnd(holdTime);
+        SendToAll(s => s.OnUseEnd(holdTime));
     }
 
     public void SendToAll_OnRotateHeld(float holdTime)
     {
-        foreach (ISystem s in systems) s.OnRotateHeld(holdTime);
+        SendToAll(s => s.OnRotateHeld(holdTime));
     }
 
     public void SendToAll_OnRotateEnd(float holdTime)
     {
-        foreach (ISystem s in systems) s.OnRotateEnd(holdTime);
+        SendToAll(s => s.OnRotateEnd(holdTime));
     }
 }
