@@ -58,11 +58,6 @@ public class IAPManager : MonoBehaviour, IStoreListener
         this.extensions = extensions;
     }
 
-    public void OnInitializeFailed(InitializationFailureReason error)
-    {
-        Debug.Log("IAP initialization failed: " + error);
-    }
-
     public PurchaseProcessingResult ProcessPurchase(PurchaseEventArgs e)
     {
         string id = e.purchasedProduct.definition.id;

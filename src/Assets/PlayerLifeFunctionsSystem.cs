@@ -97,6 +97,7 @@ public class PlayerLifeFunctionsSystem : ISystem
     public void setHealth(float f)
     {
         health.set(f);
+        deathReason = DeathReason.Bad;
     }
 
     public override void Init()

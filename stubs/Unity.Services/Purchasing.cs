@@ -7,7 +7,6 @@ namespace UnityEngine.Purchasing
     public enum ProductType { Consumable, NonConsumable }
     public enum PurchaseProcessingResult { Complete }
     public enum PurchaseFailureReason { PaymentDeclined }
-    public enum InitializationFailureReason { }
 
     public interface IStoreListener
     {

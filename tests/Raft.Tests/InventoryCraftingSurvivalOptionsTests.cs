@@ -167,6 +167,12 @@ public class InventoryCraftingSurvivalOptionsTests : GameTest
         Assert.Equal(1f, Time.timeScale);
         Assert.Equal(5, Count(ItemType.Plank));
         Assert.Equal(0.5f, PlayerLifeFunctionsSystem.Singleton.getFracHealth(), 3);
+
+        // a shark death revived, then a death by thirst
+        Do("set PlayerLifeFunctionsSystem.health.cur 1", "call PlayerLifeFunctionsSystem.onSharkDamage", "frames 1");
+        Assert.Equal("YOU’VE BEEN KILLED BY A SHARK!", Get("UIGamePlayMain.RevokeWindowDeathReason.text"));
+        Do("call Button[RevokeYes].onClick.Invoke", "set PlayerLifeFunctionsSystem.drink.cur 0", "set PlayerLifeFunctionsSystem.health.cur 0", "frames 1");
+        Assert.Equal("YOU’VE DIED OUT OF THIRST!", Get("UIGamePlayMain.RevokeWindowDeathReason.text"));
         AssertNoException();
     }
 

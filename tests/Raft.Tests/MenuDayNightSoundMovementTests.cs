@@ -124,6 +124,11 @@ public class MenuDayNightSoundMovementTests : GameTest
         Use(1, 60);
         Assert.Equal("WoodDestruction", FX.Last());
 
+        Give(ItemType.Torch, 1);
+        Do("call PlayerSystem.setActiveItem Torch true");
+        Use();
+        Assert.Equal("TorchSwitch", FX.Last());
+
         Do("call PlayerMovement.setPlayerPosition 6,0.2,-6", "set SharkAI.transform.position 6,-0.4,-6", "frames 120");
         Assert.Contains(FX.Last(), new[] { "SharkBeat1", "SharkBeat2" });
         AssertNoException();

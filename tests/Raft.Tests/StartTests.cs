@@ -21,6 +21,7 @@ public class StartTests : GameTest
     [Fact]
     public void NewMapChecksItsNameThenStartsOnTheRaftWithTheHook()
     {
+        Do("key F1", "frames 1"); // a save with no map loaded leaves the next saves free
         Do("call DefaultButtonHandler[Show_CreateMap].OnClicked", "call DefaultButtonHandler[CreateMap].OnClicked");
         Assert.Equal("Name too short.", LastNotification);
 
@@ -31,7 +32,10 @@ public class StartTests : GameTest
         Assert.Equal(1, Count(ItemType.Hook));
         Assert.False(PlayerMovement.Singleton.isInWater());
 
-        Do("call DefaultButtonHandler[Pause].OnClicked", "call DefaultButtonHandler[Show_CreateMap].OnClicked",
+        File.Delete(Save("Raft1"));
+        Do("call DefaultButtonHandler[Pause].OnClicked");
+        Assert.True(File.Exists(Save("Raft1")));
+        Do("call DefaultButtonHandler[Show_CreateMap].OnClicked",
            "set UIGamePlayMain.Input_NewGameName.text Raft1", "call DefaultButtonHandler[CreateMap].OnClicked");
         Assert.Equal("Map exists. Choose another name.", LastNotification);
         AssertNoException();

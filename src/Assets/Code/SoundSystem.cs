@@ -171,5 +171,6 @@ public class SoundSystem : ISystem {
 
     public void OnTorchSwitch()
     {
+        AudioSource_PlayerFX.PlayOneShot(TorchSwitch, 1);
     }
 }

@@ -357,7 +357,6 @@ public class DataSystem : ISystem
             return;
         }
 
-        bIsBusyWriting = true;
         
         
         
@@ -430,6 +429,7 @@ public class DataSystem : ISystem
             return;
         }
         
+        bIsBusyWriting = true;
 
         string path = Path.Combine(Application.persistentDataPath, saveName);
 
