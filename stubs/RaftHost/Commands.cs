@@ -53,11 +53,13 @@ public class HostCommands
                 break;
             case "set":
                 {
-                    var steps = Walk(Token(rest, out string value));
+                    var steps = NoBillingSwitch(Walk(Token(rest, out string value)));
                     var last = steps.Last();
                     if (last.type == null) throw new Exception("can't set " + rest);
                     last.value = Parse(value, last.type);
                     for (int i = steps.Count - 1; i > 0 && (i == steps.Count - 1 || steps[i].value is ValueType); i--) Put(steps[i]);
+                    // typing into a field ends with enter
+                    if (last.holder is InputField field && last.member.Name == "text") field.onEndEdit.Invoke(field.text);
                     break;
                 }
             case "call":
@@ -127,6 +129,14 @@ public class HostCommands
         return steps;
     }
 
+    // Only a test's own call makes the billing stand-in pay: no command sets or calls its test switches.
+    static List<Step> NoBillingSwitch(List<Step> steps)
+    {
+        if (steps.Any(s => s.member?.DeclaringType == typeof(UnityEngine.Purchasing.UnityPurchasing)))
+            throw new Exception("the billing stand-in's test switches (UnityPurchasing.StubPay, StubOwned) are for tests only");
+        return steps;
+    }
+
     static void Put(Step s)
     {
         if (s.index >= 0) ((IList)s.holder)[s.index] = s.value;
@@ -153,7 +163,7 @@ public class HostCommands
     {
         var segs = Split(path);
         if (segs.Count < 2) throw new Exception("call Type.Method args");
-        var steps = Walk(string.Join(".", segs.Take(segs.Count - 1)));
+        var steps = NoBillingSwitch(Walk(string.Join(".", segs.Take(segs.Count - 1))));
         object target = steps.Last().value;
         Type type = target?.GetType() ?? (steps.Count == 1 ? FindType(Ref(segs[0], out _, out _)) : throw new Exception(segs[segs.Count - 2] + " is null"));
         string name = segs.Last();

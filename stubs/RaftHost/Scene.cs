@@ -412,6 +412,7 @@ public static class RaftScene
         uiInv.ItemShop_ItemName = W<Text>(shopInfo, "ItemShop_ItemName", 950, 600, 300, 30);
         uiInv.ItemShop_ItemDesc = W<Text>(shopInfo, "ItemShop_ItemDesc", 950, 520, 300, 100);
         uiInv.ItemShop_Amount = W<InputField>(shopInfo, "ItemShop_Amount", 950, 400, 120, 40);
+        uiInv.ItemShop_Amount.onEndEdit.AddListener(uiInv.OnItemAmountChangedFromUI);
         On(W<Button>(shopInfo, "ItemShopDecrese", 850, 400, 60, 40), uiInv.ItemShopDecreseAmount);
         On(W<Button>(shopInfo, "ItemShopIncrese", 1050, 400, 60, 40), uiInv.ItemShopIncreseAmount);
         uiInv.ItemShop_GoldTxt = W<Text>(shopInfo, "ItemShop_GoldTxt", 950, 340, 200, 30);
@@ -433,12 +434,18 @@ public static class RaftScene
         uiInv.MovingItemsRightContent = Grid(moving, "MovingItemsRightContent", 880, 400, 400, 400, 4, 100, 100);
         uiInv.MovingItemsRightName = W<Text>(moving, "MovingItemsRightName", 880, 630, 300, 30);
         uiInv.MovingItems_AmountInput = W<InputField>(moving, "MovingItems_AmountInput", 640, 150, 120, 40);
+        uiInv.MovingItems_AmountInput.onEndEdit.AddListener(uiInv.MovingItems_OnItemAmountChangedFromUI);
+        On(W<Button>(moving, "MovingItemsDecrese", 540, 150, 60, 40), uiInv.MovingItems_DecreseAmount);
+        On(W<Button>(moving, "MovingItemsIncrese", 740, 150, 60, 40), uiInv.MovingItems_IncreseAmount);
+        On(W<Button>(moving, "MoveToRight", 640, 450, 60, 40), uiInv.MovingItems_Clicked_MoveToRight);
+        On(W<Button>(moving, "MoveToLeft", 640, 350, 60, 40), uiInv.MovingItems_Clicked_MoveToLeft);
+        On(W<Button>(moving, "CloseMovingItemsWindow", 1080, 630, 100, 40), uiInv.CloseMovingItemsWindow);
 
         // item box prefab: the raycast target (BgImg) on the root with the ItemInfoBox
         var box = Prefab(R(null, "ItemInfoBox", 0, 0, 90, 90).gameObject);
         var ib = box.AddComponent<ItemInfoBox>();
         ib.BgImg = box.AddComponent<RawImage>();
-        box.AddComponent<Button>(); box.AddComponent<CanvasGroup>(); box.AddComponent<EventTrigger>();
+        On(box.AddComponent<Button>(), ib.OnClicked); box.AddComponent<CanvasGroup>(); box.AddComponent<EventTrigger>();
         ib.Img = W<Image>(box.transform, "Img", 0, 10, 60, 60);
         ib.Name = W<Text>(box.transform, "Name", 0, -38, 90, 20);
         ib.Num = W<Text>(box.transform, "Num", 30, -30, 40, 24);
@@ -455,9 +462,11 @@ public static class RaftScene
         // map-list and default button prefabs
         foreach (var n in new[] { "Prefab_DefaultBtn", "Prefab_DefaultBtnForMapLoading" })
         {
-            var b = Prefab(W<Button>(null, n, 0, 0, 480, 44).gameObject);
-            b.AddComponent<DefaultButtonHandler>().Txt = b.transform.GetChild(0).GetComponent<Text>();
-            typeof(UIGamePlayMain).GetField(n).SetValue(ui, b);
+            var b = W<Button>(null, n, 0, 0, 480, 44);
+            var h = Prefab(b.gameObject).AddComponent<DefaultButtonHandler>();
+            h.Txt = b.transform.GetChild(0).GetComponent<Text>();
+            On(b, h.OnClicked);
+            typeof(UIGamePlayMain).GetField(n).SetValue(ui, b.gameObject);
         }
 
         // new-item rows
@@ -496,9 +505,11 @@ public static class RaftScene
         um.PasswordWindow = passWin.gameObject;
         um.passwordField = W<InputField>(passWin, "passwordField", 640, 400, 300, 40);
         On(W<Button>(passWin, "OnTryJoinWithPassword", 640, 320), um.OnTryJoinWithPassword);
-        var server = Prefab(W<Button>(null, "UIServerItem", 0, 0, 600, 44).gameObject);
-        server.AddComponent<ServerItem>().TxtName = server.transform.GetChild(0).GetComponent<Text>();
-        um.UIServerItem = server;
+        var server = W<Button>(null, "UIServerItem", 0, 0, 600, 44);
+        var serverItem = Prefab(server.gameObject).AddComponent<ServerItem>();
+        serverItem.TxtName = server.transform.GetChild(0).GetComponent<Text>();
+        server.onClick.AddObjectPersistentListener<ServerItem>(um.TryJoinToServer, serverItem);
+        um.UIServerItem = server.gameObject;
 
         Root("EventSystem", true, typeof(EventSystem));
 

@@ -27,6 +27,8 @@ namespace UnityEngine.UI
 
     public class InputField : Selectable
     {
+        [Serializable] public class SubmitEvent : UnityEvent<string> { }
+        public SubmitEvent onEndEdit = new SubmitEvent();
         public string text = "";
         public int caretWidth = 1;
     }

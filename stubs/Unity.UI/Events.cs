@@ -11,8 +11,22 @@ namespace UnityEngine.Events
     public class UnityEvent
     {
         List<UnityAction> calls = new List<UnityAction>();
+        List<PersistentCall> persistentCalls = new List<PersistentCall>();
         public void AddListener(UnityAction call) { calls.Add(call); }
-        public void Invoke() { foreach (var c in calls.ToArray()) c(); }
+        // A call set up in the editor with an object as its argument: Instantiate points the argument at the clone's own.
+        public void AddObjectPersistentListener<T>(UnityAction<T> call, T argument) where T : Object { persistentCalls.Add(new PersistentCall { call = call, argument = argument }); }
+        public void Invoke()
+        {
+            foreach (var p in persistentCalls.ToArray()) p.call.DynamicInvoke(p.argument);
+            foreach (var c in calls.ToArray()) c();
+        }
+    }
+
+    [Serializable]
+    class PersistentCall
+    {
+        public Delegate call;
+        public Object argument;
     }
 
     [Serializable]

@@ -69,11 +69,10 @@ public class GoldShopServicesTests : GameTest
         Assert.Equal(3 * price + " Gold", Get("UIInventory.ItemShop_GoldTxt.text"));
         Tap("ItemShopDecrese"); Tap("ItemShopDecrese"); Tap("ItemShopDecrese");
         Assert.Equal("1", Get("UIInventory.ItemShop_Amount.text"));
-        Do("call UIInventory.OnItemAmountChangedFromUI 5000000");
+        Do("set UIInventory.ItemShop_Amount.text 5000000");
         Assert.Equal("1000000", Get("UIInventory.ItemShop_Amount.text"));
-        Do("call UIInventory.OnItemAmountChangedFromUI abc");
-        Assert.Equal("1000000", Get("UIInventory.ItemShop_Amount.text"));
-        Do("call UIInventory.OnItemAmountChangedFromUI 3");
+        Do("set UIInventory.ItemShop_Amount.text 3", "set UIInventory.ItemShop_Amount.text abc");
+        Assert.Equal(3 * price + " Gold", Get("UIInventory.ItemShop_GoldTxt.text"));
 
         DataSystem.API_SetGold(3 * price - 1);
         Tap("BuyBtn");
@@ -187,6 +186,9 @@ public class GoldShopServicesTests : GameTest
     [Fact]
     public void PurchasesGoToTheStoreWhichPaysOnlyWhenATestSaysSo()
     {
+        Host.Run("set UnityPurchasing.StubPay true");
+        Host.Run("call UnityPurchasing.StubOwned.Add rft.remove__ads");
+        Assert.Equal(2, Out.ToString().Split("error: the billing stand-in's test switches").Length - 1);
         Do("call UIInventory.RequestShowBuyGoldWindowFromBuyableItemWidnow");
         Tap("GoldPack3");
         Assert.Equal("Purchase failed: PaymentDeclined", LastNotification);

@@ -36,7 +36,7 @@ public class InventoryCraftingSurvivalOptionsTests : GameTest
         Assert.Equal("1/2", Get("UIInventory.PageNum.text"));
 
         // a click equips and shows name, description and the item's hint
-        Do("call ItemInfoBox[Fishing Rod].OnClicked");
+        Do("call Button[Fishing Rod].onClick.Invoke");
         Assert.Equal(ItemType.FishingRod, PlayerSystem.Singleton.getActiveItem());
         Assert.Equal("Fishing Rod", Get("UIInventory.InventorySelectedItemName.text"));
         Assert.Equal("Use this to catch some fishes and eat them.", Get("UIInventory.InventorySelectedItemDesc.text"));

@@ -139,7 +139,7 @@ public class MultiplayerTests : GameTest
 
         Do("call Button[MultiplayerButton].onClick.Invoke", "call Button[RefreshServerList].onClick.Invoke");
         Until(() => Get("UIMultiplayer.UIServerList.Count") == "1");
-        Do("call UIMultiplayer.TryJoinToServer ServerItem[Villa]");
+        Do("call Button[Villa].onClick.Invoke");
         Assert.Equal("True", Get("UIMultiplayer.PasswordWindow.activeSelf"));
 
         Do("set UIMultiplayer.passwordField.text wrong", "call Button[OnTryJoinWithPassword].onClick.Invoke");

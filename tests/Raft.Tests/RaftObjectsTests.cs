@@ -256,26 +256,35 @@ public class RaftObjectsTests : GameTest
         Do("call UIInventory.MovingItems_Clicked_MoveToRight");
         Assert.Equal("Select any item!", LastNotification);
 
-        Do("call ItemInfoBox[Plank].OnClicked", "call UIInventory.MovingItems_OnItemAmountChangedFromUI 11",
-           "call UIInventory.MovingItems_Clicked_MoveToRight");
+        Tap("Plank");
+        Do("set UIInventory.MovingItems_AmountInput.text 11");
+        Tap("MoveToRight");
         Assert.Empty(chest.getItems());
-        Do("call UIInventory.MovingItems_OnItemAmountChangedFromUI 4", "call UIInventory.MovingItems_Clicked_MoveToRight", "frames 1");
+        Do("set UIInventory.MovingItems_AmountInput.text 4");
+        Tap("MoveToRight");
+        Frames(1);
         Assert.Equal(4, chest.getItems().Single(s => s.type == ItemType.Plank).count);
         Assert.Equal(6, Count(ItemType.Plank));
 
-        Do("call UIInventory.MovingItems_OnItemAmountChangedFromUI 0", "call UIInventory.MovingItems_IncreseAmount");
+        Do("call UIInventory.MovingItems_OnItemAmountChangedFromUI 0");
+        Tap("MovingItemsIncrese");
         Assert.Equal("2", UIInventory.Singleton.MovingItems_AmountInput.text);
         Do("call UIInventory.MovingItems_OnItemAmountChangedFromUI 99999999", "call UIInventory.MovingItems_IncreseAmount");
         Assert.Equal("1000000", UIInventory.Singleton.MovingItems_AmountInput.text);
+        Tap("MovingItemsDecrese");
+        Assert.Equal("999999", UIInventory.Singleton.MovingItems_AmountInput.text);
 
         Do("call UIInventory.MovingItemsRights[0].OnClicked", "call UIInventory.MovingItems_OnItemAmountChangedFromUI 5",
            "call UIInventory.MovingItems_Clicked_MoveToLeft");
         Assert.Equal(4, chest.getItems()[0].count);
-        Do("call UIInventory.MovingItems_OnItemAmountChangedFromUI 3", "call UIInventory.MovingItems_Clicked_MoveToLeft", "frames 1");
+        Do("call UIInventory.MovingItems_OnItemAmountChangedFromUI 3");
+        Tap("MoveToLeft");
+        Frames(1);
         Assert.Equal(1, chest.getItems()[0].count);
         Assert.Equal(9, Count(ItemType.Plank));
 
-        Do("call UIInventory.CloseMovingItemsWindow");
+        Tap("CloseMovingItemsWindow");
+        Assert.False(UIInventory.Singleton.MovingItemsWindow.activeSelf);
         Load();
         chest = RaftScene.Find<Chest>();
         Assert.Equal(ItemType.Plank, chest.getItems().Single().type);

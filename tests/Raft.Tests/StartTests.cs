@@ -58,7 +58,7 @@ public class StartTests : GameTest
 
         // a fresh session, as after restarting the game
         RaftScene.Boot();
-        Do("call DefaultButtonHandler[Show_MapList].OnClicked", "call DefaultButtonHandler[Raft1].OnClicked", "frames 5");
+        Do("call DefaultButtonHandler[Show_MapList].OnClicked", "call Button[Raft1].onClick.Invoke", "frames 5");
         Assert.True(UIGamePlayMain.Singleton.Hud.activeSelf);
         Assert.Equal(7, Count(ItemType.Plank));
         Assert.Equal(ItemType.Plank, UIInventory.Singleton.QuickInventoryItems[1].HoldingItemType);
