@@ -215,7 +215,7 @@ public class ItemSystem : ISystem
                 continue;
             }
 
-            it.myY = Mathf.Lerp(it.myY, 0, simTime);
+            it.myY = Mathf.Lerp(it.myY, 0, dt);
             Vector3 pos = go.transform.position;
             float yAdd = Mathf.Sin(simTime);
             yAdd *= objectWaveAmp * 0.5f;

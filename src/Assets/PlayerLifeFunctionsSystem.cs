@@ -191,11 +191,11 @@ public class PlayerLifeFunctionsSystem : ISystem
 
     public void Update()
     {
-        addFood(-Time.deltaTime * Main.FixedTimeScale * food_per_second);
-        addDrink(-Time.deltaTime * Main.FixedTimeScale * water_per_second);
+        food.add(-Time.deltaTime * Main.FixedTimeScale * food_per_second * Main.GetDifficulityInterpreted());
+        drink.add(-Time.deltaTime * Main.FixedTimeScale * water_per_second * Main.GetDifficulityInterpreted());
         if (food.isZero())
         {
-            addHealth(-damage_when_hungry * Time.deltaTime * Main.FixedTimeScale);
+            health.add(-damage_when_hungry * Time.deltaTime * Main.FixedTimeScale * Main.GetDifficulityInterpreted());
             if (!wasHungry)
             {
                 UIGamePlayMain.Singleton.API_ShowNotification("You are very hungry. You should get some food!");
@@ -209,7 +209,7 @@ public class PlayerLifeFunctionsSystem : ISystem
 
         if (drink.isZero())
         {
-            addHealth(-damage_when_thirsty * Time.deltaTime * Main.FixedTimeScale);
+            health.add(-damage_when_thirsty * Time.deltaTime * Main.FixedTimeScale * Main.GetDifficulityInterpreted());
             if (!wasThirsty)
             {
                 UIGamePlayMain.Singleton.API_ShowNotification("You are very thirsty. You should get some drink!");

@@ -191,6 +191,7 @@ public class PlayerMovement : MonoBehaviour
         {
             if (UIGamePlayMain.IsInfMouseDownSafe)
             {
+                rFingerInput = Vector2.zero;
                 for (int i = 0; i < Input.touchCount; i++)
                 {
                     Touch touch = Input.touches[i];
@@ -301,7 +302,7 @@ public class PlayerMovement : MonoBehaviour
         float t = slerpSpeed * 60 * Time.deltaTime;
      
         this.transform.rotation = Quaternion.Slerp(this.transform.rotation, Quaternion.Euler(rotY, init_y + rotX, 0f), t);
-        cameraTransform.localRotation = Quaternion.Slerp(cameraTransform.localRotation, Quaternion.Euler(cameraTransform.localRotation.x - rotY, rotX, 0f), t);
+        cameraTransform.localRotation = Quaternion.Slerp(cameraTransform.localRotation, Quaternion.Euler(-rotY, rotX, 0f), t);
 
         float moveSpeed;
 

@@ -600,7 +600,7 @@ public class UIInventory : IUIController {
         }
         Window_Buildable_Reqs.Clear();
 
-        CraftWindowSubwindowInfo.SetActive(true);
+        Window_Buildable.SetActive(true);
         if (buidlable.type == BuildableType.Floor_Catcher) {
             this.Buidlable_Window_Building_Item_Name.text = "Items Net";
         }

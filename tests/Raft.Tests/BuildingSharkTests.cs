@@ -33,9 +33,15 @@ public class BuildingSharkTests : GameTest
     public void HammerBuildsAFloorBesideTheRaftForPlanks()
     {
         NewMap();
+        var floor = BS.findBuildableDefForType(BuildableType.Floor).GetComponent<MeshRenderer>();
+        var second = new Material(floor.sharedMaterial);
+        floor.sharedMaterials = new[] { floor.sharedMaterial, second };
         Hold(ItemType.Hammer);
         Look(27);
         Assert.True(Preview.activeSelf);
+        // the red preview is tinted through copies of both of the prefab's materials
+        Assert.Equal(Color.red, Preview.GetComponent<MeshRenderer>().sharedMaterials[1].GetColor("_Color"));
+        Assert.NotEqual(Color.red, second.GetColor("_Color"));
         Assert.Equal(new Vector3(0, 0, 2), Preview.transform.position);
         Assert.Equal("Floor", WindowName);
         Assert.Equal("[ItemInfoBox(Clone)[Plank]]", Get("UIInventory.Window_Buildable_Reqs"));

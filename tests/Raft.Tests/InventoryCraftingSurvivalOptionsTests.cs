@@ -65,6 +65,12 @@ public class InventoryCraftingSurvivalOptionsTests : GameTest
         Assert.Equal(ItemType.None, Quick(1));
         Assert.Equal("Free Slot", Get("UIInventory.QuickInventoryItems[1].Name.text"));
         Assert.Equal(ItemType.None, PlayerSystem.Singleton.getActiveItem());
+
+        // more taken than held: the slot goes and the hands empty too
+        Do("call ItemInfoBox[#3].OnClicked");
+        Assert.Equal(2, InventorySystem.Singleton.takeFunds(ItemType.Spear, 3));
+        Assert.DoesNotContain(InventorySystem.Singleton.slots, s => s.type == ItemType.Spear);
+        Assert.Equal(ItemType.None, PlayerSystem.Singleton.getActiveItem());
         AssertNoException();
     }
 
@@ -115,8 +121,8 @@ public class InventoryCraftingSurvivalOptionsTests : GameTest
         Assert.Equal(0.067f, drink - life.drink.cur, 2);
         Do("set UIGamePlayMain.DropdownDifficulity.value 1");
         food = life.food.cur;
-        Frames(60);
-        Assert.Equal(0.05f, food - life.food.cur, 2);
+        Frames(60); // twice as fast at difficulty 1
+        Assert.Equal(0.2f, food - life.food.cur, 2);
 
         Give(ItemType.Plank, 5);
         life.food.cur = 0.001f;

@@ -190,6 +190,7 @@ public class MenuDayNightSoundMovementTests : GameTest
 
         Do("set Input.StubTouches[0] {fingerId=1,position=900,300,phase=Began}", "frames 1",
             "set Input.StubTouches[0] {fingerId=1,position=960,300,deltaPosition=60,0,phase=Moved}", "frames 1",
+            "set Input.StubTouches[0] {fingerId=1,position=960,300,phase=Stationary}", "frames 10", // held still: no more turning
             "set Input.StubTouches[0] {fingerId=1,position=960,300,phase=Ended}", "frames 1");
         Assert.Equal(4.545f, PlayerMovement.Singleton.getRotX(), 2);
 

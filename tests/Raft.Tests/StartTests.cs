@@ -78,5 +78,14 @@ public class StartTests : GameTest
         Assert.False(File.Exists(Save("Raft1")));
         Frames(2 * 60);
         Assert.True(File.Exists(Save("Raft1")));
+
+        // a save that fails (a folder stands at the file's path) stops none after it
+        File.Delete(Save("Raft1"));
+        Directory.CreateDirectory(Save("Raft1"));
+        Do("key F1", "frames 1");
+        Assert.Contains(Log, l => l.StartsWith("Exception"));
+        Directory.Delete(Save("Raft1"));
+        Do("key F1", "frames 1");
+        Assert.True(File.Exists(Save("Raft1")));
     }
 }

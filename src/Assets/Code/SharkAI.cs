@@ -404,7 +404,7 @@ public class SharkAI : MonoBehaviour
             t.timeLeft -= Time.deltaTime;
             if(t.timeLeft < 0)
             {
-                removeTasksOfType(SharkTaskType.RunAway);
+                tasks.RemoveAt(ti);
             }
         }
         else if (t.type == SharkTaskType.AttackRaft)
@@ -659,7 +659,6 @@ public class SharkAI : MonoBehaviour
                 timeUntilNextDamage = Random.Range(0.6f, 1f) / Main.GetDifficulityInterpreted();
             }
 
-            timeUntilNextDamage -= Time.deltaTime;
             return;
         }
         
@@ -683,7 +682,7 @@ public class SharkAI : MonoBehaviour
             }
         }
         
-        for(int i=0; i<tasks.Count; ++i)
+        for(int i=tasks.Count-1; i>=0; --i)
         {
             updateTask(i);
         }

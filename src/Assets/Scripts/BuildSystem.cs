@@ -536,10 +536,12 @@ public class BuildSystem : ISystem
 
     public void convertMaterialsToSelected(MeshRenderer mr)
     {
-        for (int i = 0; i < mr.sharedMaterials.Length; i++)
+        Material[] materials = mr.sharedMaterials;
+        for (int i = 0; i < materials.Length; i++)
         {
-            mr.sharedMaterials[i] = convertMaterialToSelected(mr.sharedMaterials[i]);
+            materials[i] = convertMaterialToSelected(materials[i]);
         }
+        mr.sharedMaterials = materials;
         mr.sharedMaterial = convertMaterialToSelected(mr.sharedMaterial);
     }
 
@@ -837,7 +839,7 @@ public class BuildSystem : ISystem
                     if (isBuildableOfTypeAt(b.type, x, gy, z, chosenRotIndex))
                     {
                     }
-                    else if (!isWallAtSlot(x, gy, z, chosenRotIndex))
+                    else if (!isWallAtSlot(x, gy, z, chosenRotIndex) && !isBuildableOfTypeAt(BuildableType.WallBalustrade, x, gy, z, chosenRotIndex))
                     {
                         walled = true;
                         break;
@@ -855,7 +857,7 @@ public class BuildSystem : ISystem
                     if (isBuildableOfTypeAt(b.type, x, gy, z, chosenRotIndex))
                     {
                     }
-                    else if (isWallAtSlot(x, gy - 1, z, chosenRotIndex) && !isWallAtSlot(x, gy, z, chosenRotIndex))
+                    else if (isWallAtSlot(x, gy - 1, z, chosenRotIndex) && !isWallAtSlot(x, gy, z, chosenRotIndex) && !isBuildableOfTypeAt(BuildableType.WallBalustrade, x, gy, z, chosenRotIndex))
                     {
                         walled = true;
                         break;

@@ -1460,7 +1460,7 @@ public class PlayerSystem : ISystem
                         {
                             UIGamePlayMain.Singleton.API_ShowNotification("There is already a fully grown tree. Cut it down with the axe first.");
                         }
-                    }else if( sb != null)
+                    }else if( sb != null && sb.getFreeSlots() == 0 )
                     {
                         UIGamePlayMain.Singleton.API_ShowNotification("This seedbox is full.");
                     }else{

@@ -177,6 +177,7 @@ public class InventorySystem : ISystem {
         {
             int ret = slot.count;
             slot.count = 0;
+            onInventoryModified();
 
             return ret;
         }

@@ -107,7 +107,7 @@ namespace UnityEngine
         public static void LogException(Exception exception) => StubPlayer.Log("Exception: " + exception);
     }
 
-    public enum TouchPhase { Began, Moved, Ended, Canceled }
+    public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
 
     public struct Touch
     {

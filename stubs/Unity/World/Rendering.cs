@@ -44,7 +44,7 @@ namespace UnityEngine
         }
     }
 
-    // sharedMaterials gives the renderer's own array (element writes stay); setting an array copies it.
+    // sharedMaterials gives a copy of the renderer's array (element writes are lost); setting an array copies it.
     // material turns the first shared material into this renderer's own copy on first use.
     public class Renderer : Component
     {
@@ -54,7 +54,7 @@ namespace UnityEngine
 
         public Material[] sharedMaterials
         {
-            get { return mats; }
+            get { return (Material[])mats.Clone(); }
             set { mats = value == null ? new Material[0] : (Material[])value.Clone(); }
         }
 

@@ -229,7 +229,11 @@ public class ScoreSystem : ISystem
         string id = GetAchievmentIdFromName(ach);
         if (IsAchievmentIdCompleted(id))
             return;
-        Social.ReportProgress(id, 100, Singleton.load);
-        FlagAchievmentCompleted(id);
+        Social.ReportProgress(id, 100, (bool result) =>
+        {
+            Singleton.load(result);
+            if (result)
+                FlagAchievmentCompleted(id);
+        });
     }
 }

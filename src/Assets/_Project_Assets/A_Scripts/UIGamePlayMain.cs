@@ -1131,7 +1131,7 @@ public class UIGamePlayMain : IUIController{
 			if (item.day < TodayRewardDay) {
 				item.Checkmark.SetActive (true);
 			} else if (item.day == TodayRewardDay) {
-				if (Main.GetLastRewardMonthDay () == DateTime.Now.Day) {
+				if (Main.GetLastRewardMonthDay () == DateTime.Today.Subtract (DateTime.MinValue).Days) {
 					item.Checkmark.SetActive(true);
 				} else {
 					item.Checkmark.SetActive (false);
@@ -1145,7 +1145,7 @@ public class UIGamePlayMain : IUIController{
 			item.TxtDay.text = "DAY " + item.day.ToString ();
 		}
 
-		if (Main.GetLastRewardMonthDay () == DateTime.Now.Day) {
+		if (Main.GetLastRewardMonthDay () == DateTime.Today.Subtract (DateTime.MinValue).Days) {
 			ClaimRwrd.interactable = false;
 
 			foreach (var item in ElementsToShowBeforeClaimed) {
@@ -1189,7 +1189,7 @@ public class UIGamePlayMain : IUIController{
 			Main.GiveGold (GoldForDailyReward);
 			API_ShowNotification ("You have received your DAILY REWARD, come back tomorrow to grab a more valuable one!");
 			Main.SetRewardDayNum ();
-			Main.SetRewardMonthDay (DateTime.Now.Day);
+			Main.SetRewardMonthDay (DateTime.Today.Subtract (DateTime.MinValue).Days);
 			ProcessDailyRewards ();
 		} else if (result == ShowResult.Skipped) {
 		} else if (result == ShowResult.Failed) {

@@ -51,7 +51,7 @@ public class DataSystem : ISystem
 
     public static float GetGlobalControlSensivity()
     {
-        return MinGlobalSensv + GetPlayerSensivity() * MaxGlobalSensv;
+        return MinGlobalSensv + GetPlayerSensivity() * (MaxGlobalSensv - MinGlobalSensv);
     }
 
     public static void saveObjectState(BinaryWriter bw, ItemType t, GameObject go)
@@ -148,10 +148,16 @@ public class DataSystem : ISystem
         FileStream fs = File.Open(path, FileMode.Open);
         BinaryReader br = new BinaryReader(fs);
 
-
-        if (read(br))
-            return true;
-        return false;
+        try
+        {
+            if (read(br))
+                return true;
+            return false;
+        }
+        finally
+        {
+            fs.Close();
+        }
     }
     
     public static bool read(BinaryReader br)
@@ -360,9 +366,6 @@ public class DataSystem : ISystem
         
         
         
-        PlayerSystem.Singleton.checkForDeletedObjects();
-        BuildSystem.Singleton.checkForFriedBuildables();
-
         if (PlayerMovement.Singleton == null)
         {
             Debug.Log("save: not saving "+saveName+" because PM is null");
@@ -429,165 +432,172 @@ public class DataSystem : ISystem
             return;
         }
         
+        PlayerSystem.Singleton.checkForDeletedObjects();
+        BuildSystem.Singleton.checkForFriedBuildables();
+
         bIsBusyWriting = true;
-
-        string path = Path.Combine(Application.persistentDataPath, saveName);
-
-
-        MemoryStream ms = new MemoryStream();
-        BinaryWriter bw = new BinaryWriter(ms);
-
-        bw.Write(RAFT_MAP_VERSION);
-
-
-        PlayerMovement movement = PlayerMovement.Singleton;
-
-        bw.Write(movement.pozition.x);
-        bw.Write(movement.pozition.y);
-        bw.Write(movement.pozition.z);
-
-
-        Transform m = Camera.main.transform;
-        bw.Write(m.rotation.x);
-        bw.Write(m.rotation.y);
-        bw.Write(m.rotation.z);
-        bw.Write(m.rotation.w);
-
-
-        bw.Write(PlayerMovement.Singleton.getRotX());
-        bw.Write(PlayerMovement.Singleton.getRotY());
-
-
-        PlayerLifeFunctionsSystem.Singleton.health.writeBinary(bw);
-        PlayerLifeFunctionsSystem.Singleton.food.writeBinary(bw);
-        PlayerLifeFunctionsSystem.Singleton.drink.writeBinary(bw);
-
-        bw.Write(InventorySystem.Singleton.slots.Count);
-        for (int i = 0; i < InventorySystem.Singleton.slots.Count; i++)
+        try
         {
-            InventorySlot slot = InventorySystem.Singleton.slots[i];
-
-            int type = (int) slot.type;
-            bw.Write(type);
-            bw.Write(slot.count);
-        }
+            string path = Path.Combine(Application.persistentDataPath, saveName);
 
 
-        //active item
-        {
-            int activeItem = (int) PlayerSystem.Singleton.getActiveItem();
-            bw.Write(activeItem);
-        }
+            MemoryStream ms = new MemoryStream();
+            BinaryWriter bw = new BinaryWriter(ms);
+
+            bw.Write(RAFT_MAP_VERSION);
 
 
-        //inventory
-        {
-            bw.Write(UIInventory.Singleton.GetQuickInvSlots().Count);
-            for (int i = 0; i < UIInventory.Singleton.GetQuickInvSlots().Count; i++)
+            PlayerMovement movement = PlayerMovement.Singleton;
+
+            bw.Write(movement.pozition.x);
+            bw.Write(movement.pozition.y);
+            bw.Write(movement.pozition.z);
+
+
+            Transform m = Camera.main.transform;
+            bw.Write(m.rotation.x);
+            bw.Write(m.rotation.y);
+            bw.Write(m.rotation.z);
+            bw.Write(m.rotation.w);
+
+
+            bw.Write(PlayerMovement.Singleton.getRotX());
+            bw.Write(PlayerMovement.Singleton.getRotY());
+
+
+            PlayerLifeFunctionsSystem.Singleton.health.writeBinary(bw);
+            PlayerLifeFunctionsSystem.Singleton.food.writeBinary(bw);
+            PlayerLifeFunctionsSystem.Singleton.drink.writeBinary(bw);
+
+            bw.Write(InventorySystem.Singleton.slots.Count);
+            for (int i = 0; i < InventorySystem.Singleton.slots.Count; i++)
             {
-                ItemInfoBox invItem = UIInventory.Singleton.GetQuickInvSlots()[i];
-                int type = (int) invItem.HoldingItemType;
+                InventorySlot slot = InventorySystem.Singleton.slots[i];
 
+                int type = (int) slot.type;
                 bw.Write(type);
+                bw.Write(slot.count);
             }
-        }
 
-        //save build data
-        {
-            bw.Write(BuildSystem.Singleton.build.Count);
-            for (int j = 0; j < BuildSystem.Singleton.build.Count; j++)
+
+            //active item
             {
-                Buildable build = BuildSystem.Singleton.build[j];
-
-                int type = (int) build.type;
-
-                bw.Write(type);
-                bw.Write(build.gridX);
-                bw.Write(build.gridY);
-                bw.Write(build.gridZ);
-                bw.Write(build.rotIndex);
+                int activeItem = (int) PlayerSystem.Singleton.getActiveItem();
+                bw.Write(activeItem);
             }
-        }
 
 
-        //placing items
-        {
-            PlayerSystem.Singleton.checkForDeletedObjects();
+            //inventory
+            {
+                bw.Write(UIInventory.Singleton.GetQuickInvSlots().Count);
+                for (int i = 0; i < UIInventory.Singleton.GetQuickInvSlots().Count; i++)
+                {
+                    ItemInfoBox invItem = UIInventory.Singleton.GetQuickInvSlots()[i];
+                    int type = (int) invItem.HoldingItemType;
 
-            int count = PlayerSystem.Singleton.createdObjects.Count;
-            bw.Write(count);
+                    bw.Write(type);
+                }
+            }
+
+            //save build data
+            {
+                bw.Write(BuildSystem.Singleton.build.Count);
+                for (int j = 0; j < BuildSystem.Singleton.build.Count; j++)
+                {
+                    Buildable build = BuildSystem.Singleton.build[j];
+
+                    int type = (int) build.type;
+
+                    bw.Write(type);
+                    bw.Write(build.gridX);
+                    bw.Write(build.gridY);
+                    bw.Write(build.gridZ);
+                    bw.Write(build.rotIndex);
+                }
+            }
+
+
+            //placing items
+            {
+                PlayerSystem.Singleton.checkForDeletedObjects();
+
+                int count = PlayerSystem.Singleton.createdObjects.Count;
+                bw.Write(count);
             
             
-            for (int i = 0; i < count; i++)
-            {
-                GameObject createdItem = PlayerSystem.Singleton.createdObjects[i];
-
-                WaterPurifier purifier = createdItem.GetComponent<WaterPurifier>();
-                SeedBox box = createdItem.GetComponent<SeedBox>();
-                Cooker cooker = createdItem.GetComponent<Cooker>();
-                PalmBox palmBox = createdItem.GetComponent<PalmBox>();
-                SimpleBenchScript bench = createdItem.GetComponent<SimpleBenchScript>();
-                TableScript table = createdItem.GetComponent<TableScript>();
-                ChairScript chair = createdItem.GetComponent<ChairScript>();
-                StandingTorchScript standingTorch = createdItem.GetComponent<StandingTorchScript>();
-                Chest chest = createdItem.GetComponent<Chest>();
-                BedScript bedScript = createdItem.GetComponent<BedScript>();
-
-                ItemType type;
-                if (purifier != null)
-                    type = ItemType.WaterPurifier;
-                else if (chair != null)
-                    type = ItemType.Chair;
-                else if (cooker != null)
-                    type = ItemType.Cooker;
-                else if (box != null)
-                    type = ItemType.SeedPot;
-                else if (palmBox != null)
-                    type = ItemType.PalmBox;
-                else if (table != null)
-                    type = ItemType.Table;
-                else if (bench != null)
-                    type = ItemType.Bench;
-                else if (standingTorch != null)
-                    type = ItemType.StandingTorch;
-                else if (chest != null)
-                    type = ItemType.Chest;
-                else if (bedScript != null)
-                    type = ItemType.Bed;
-                else
+                for (int i = 0; i < count; i++)
                 {
-                    type = ItemType.None;
-                }
+                    GameObject createdItem = PlayerSystem.Singleton.createdObjects[i];
+
+                    WaterPurifier purifier = createdItem.GetComponent<WaterPurifier>();
+                    SeedBox box = createdItem.GetComponent<SeedBox>();
+                    Cooker cooker = createdItem.GetComponent<Cooker>();
+                    PalmBox palmBox = createdItem.GetComponent<PalmBox>();
+                    SimpleBenchScript bench = createdItem.GetComponent<SimpleBenchScript>();
+                    TableScript table = createdItem.GetComponent<TableScript>();
+                    ChairScript chair = createdItem.GetComponent<ChairScript>();
+                    StandingTorchScript standingTorch = createdItem.GetComponent<StandingTorchScript>();
+                    Chest chest = createdItem.GetComponent<Chest>();
+                    BedScript bedScript = createdItem.GetComponent<BedScript>();
+
+                    ItemType type;
+                    if (purifier != null)
+                        type = ItemType.WaterPurifier;
+                    else if (chair != null)
+                        type = ItemType.Chair;
+                    else if (cooker != null)
+                        type = ItemType.Cooker;
+                    else if (box != null)
+                        type = ItemType.SeedPot;
+                    else if (palmBox != null)
+                        type = ItemType.PalmBox;
+                    else if (table != null)
+                        type = ItemType.Table;
+                    else if (bench != null)
+                        type = ItemType.Bench;
+                    else if (standingTorch != null)
+                        type = ItemType.StandingTorch;
+                    else if (chest != null)
+                        type = ItemType.Chest;
+                    else if (bedScript != null)
+                        type = ItemType.Bed;
+                    else
+                    {
+                        type = ItemType.None;
+                    }
 
 
-                bw.Write((int) type);
-                bw.Write(createdItem.transform.position.x);
-                bw.Write(createdItem.transform.position.y);
-                bw.Write(createdItem.transform.position.z);
+                    bw.Write((int) type);
+                    bw.Write(createdItem.transform.position.x);
+                    bw.Write(createdItem.transform.position.y);
+                    bw.Write(createdItem.transform.position.z);
                 
-                bw.Write(createdItem.transform.rotation.x);
-                bw.Write(createdItem.transform.rotation.y);
-                bw.Write(createdItem.transform.rotation.z);
-                bw.Write(createdItem.transform.rotation.w);
+                    bw.Write(createdItem.transform.rotation.x);
+                    bw.Write(createdItem.transform.rotation.y);
+                    bw.Write(createdItem.transform.rotation.z);
+                    bw.Write(createdItem.transform.rotation.w);
                 
-                if (chest != null)
-                {
-                    chest.writeTo(bw);
+                    if (chest != null)
+                    {
+                        chest.writeTo(bw);
+                    }
+
+
+                    DataSystem.saveObjectState(bw, type, createdItem);
                 }
-
-
-                DataSystem.saveObjectState(bw, type, createdItem);
             }
+
+
+            FileStream file = File.Open(path, FileMode.Create);
+            ms.WriteTo(file);
+
+            file.Close();
+            bw.Close();
         }
-
-
-        FileStream file = File.Open(path, FileMode.Create);
-        ms.WriteTo(file);
-
-        file.Close();
-        bw.Close();
-        
-        bIsBusyWriting = false;
+        finally
+        {
+            bIsBusyWriting = false;
+        }
     }
 
     public void Update()
