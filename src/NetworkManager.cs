@@ -26,6 +26,10 @@ public class NetworkManager : MonoBehaviour
 
     public void startNetworkedGame()
     {
+        if (udpGame != null)
+        {
+            udpGame.closeUDPClient();
+        }
         udpGame = new UDPGameConnection(NetworkSettings.MASTER_IP, portUDP);
         udpGame.setupUDPClient();
     }

@@ -12,7 +12,7 @@ class NetworkSettings
 class TestClientTCP
 {
     public TestNetState st = TestNetState.AboutToConnect;
-    Socket s = null;
+    public Socket s = null;
     byte[] buff = new byte[8192];
 
     public void setupTCPClient()
@@ -22,9 +22,16 @@ class TestClientTCP
         st = TestNetState.Connecting;
         try
         {
-            s.Connect(new IPEndPoint(IPAddress.Parse("127.0.0.1"), NetworkSettings.MASTER_PORT));
+            s.Connect(new IPEndPoint(IPAddress.Parse(NetworkSettings.MASTER_IP), NetworkSettings.MASTER_PORT));
         }
-        catch (System.Exception ) { };
+        catch (SocketException e)
+        {
+            if (e.SocketErrorCode != SocketError.WouldBlock && e.SocketErrorCode != SocketError.InProgress)
+            {
+                Debug.Log("TCP - failed " + e.SocketErrorCode);
+                st = TestNetState.ConnectionFailed;
+            }
+        }
     }
 
     public void receivePackets()
@@ -45,7 +52,7 @@ class TestClientTCP
         }
         else if (st == TestNetState.Connecting)
         {
-            var ret = s.Poll(1000000, SelectMode.SelectWrite);
+            var ret = s.Poll(0, SelectMode.SelectWrite);
             if (ret == true)
             {
                 if (s.Connected)
@@ -59,6 +66,7 @@ class TestClientTCP
                 {
                     Debug.Log("TCP - failed ");
                     st = TestNetState.ConnectionFailed;
+                    s.Close();
                 }
             }
             else
@@ -76,7 +84,7 @@ class TestClientUDP
     float timeUntilNextPacket = 0;
     const float packetDelay = 0.5f;
     IPEndPoint remoteEndPoint;
-    UdpClient client;
+    public UdpClient client;
 
     public TestClientUDP()
     {
@@ -145,5 +153,11 @@ public class TestNetworkManager : MonoBehaviour
         udp.sendPacket();
         udp.receivePackets();
         tcp.updateTCP();
+    }
+
+    void OnDestroy()
+    {
+        udp.client.Close();
+        tcp.s.Close();
     }
 }

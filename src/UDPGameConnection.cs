@@ -27,6 +27,11 @@ class UDPGameConnection
         client = new UdpClient();
     }
 
+    public void closeUDPClient()
+    {
+        client.Close();
+    }
+
     public void receivePackets()
     {
         while (client.Available > 0)

@@ -166,6 +166,18 @@ public class MultiplayerTests : GameTest
         Until(() => Log.Contains("TCP - CONNECTED ") && udp.Available > 0);
         IPEndPoint from = null;
         Assert.Equal("test", Encoding.ASCII.GetString(udp.Receive(ref from)));
+
+        // a connect left pending (the master's queue is full) holds no frame up
+        lobby.Stop();
+        using var full = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
+        full.Bind(new IPEndPoint(IPAddress.Loopback, LobbyServer.MasterPort));
+        full.Listen(0);
+        using var queued = new TcpClient("127.0.0.1", LobbyServer.MasterPort);
+        var clock = System.Diagnostics.Stopwatch.StartNew();
+        RaftScene.Boot(testNetwork: true);
+        Frames(5);
+        Assert.Equal("Connecting", Get("TestNetworkManager.tcp.st"));
+        Assert.True(clock.ElapsedMilliseconds < 1000);
     }
 
     // Frames, each after a short real-time pause for the sockets, until done (at most 300).

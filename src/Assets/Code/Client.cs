@@ -18,6 +18,7 @@ public class Client : MonoBehaviour {
         catch(SocketException ex)
         {
             Debug.Log(ex.Message);
+            return;
         }
         
         _clientSocket.BeginReceive(_recieveBuffer, 0, _recieveBuffer.Length, SocketFlags.None, new AsyncCallback(ReceiveCallback), null);
@@ -25,7 +26,16 @@ public class Client : MonoBehaviour {
 
     private void ReceiveCallback(IAsyncResult AR)
     {
-        int recieved = _clientSocket.EndReceive(AR);
+        int recieved;
+        try
+        {
+            recieved = _clientSocket.EndReceive(AR);
+        }
+        catch (SocketException ex)
+        {
+            Debug.Log(ex.Message);
+            return;
+        }
 
         if (recieved <= 0)
         {
@@ -44,7 +54,11 @@ public class Client : MonoBehaviour {
         SocketAsyncEventArgs socketAsyncData = new SocketAsyncEventArgs();
         socketAsyncData.SetBuffer(data, 0, data.Length);
 
-        _clientSocket.SendAsync(socketAsyncData);
+        socketAsyncData.Completed += (sender, e) => e.Dispose();
+        if (!_clientSocket.SendAsync(socketAsyncData))
+        {
+            socketAsyncData.Dispose();
+        }
 
     }
 }

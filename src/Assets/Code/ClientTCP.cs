@@ -89,7 +89,7 @@ public class ClientTCP
     void fail(string why)
     {
         Debug.Log(why);
-        done = true;
+        closeTCPClient();
         onError();
     }
 
