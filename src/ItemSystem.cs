@@ -129,8 +129,8 @@ public class ItemSystem : ISystem
         while (maxTry > 0)
         {
             maxTry--;
-            int ahh = UnityEngine.Random.RandomRange(0, itemPrefabs.Length);
-            proto = itemPrefabs[ahh];
+            int prefabIndex = UnityEngine.Random.RandomRange(0, itemPrefabs.Length);
+            proto = itemPrefabs[prefabIndex];
             if (proto.GetComponent<Item>().type == ItemType.Barrel)
             {
                 if (UnityEngine.Random.Range(0, 100) < 25)
@@ -232,26 +232,26 @@ public class ItemSystem : ISystem
 
         if (timeUntilNextItem < 0)
         {
-            int wwww = UnityEngine.Random.Range(0, 5);
-            if (wwww == 0)
+            int spawnPattern = UnityEngine.Random.Range(0, 5);
+            if (spawnPattern == 0)
             {
                 spawnNextFloatingItem(UnityEngine.Random.Range(0.5f, 1.0f), UnityEngine.Random.Range(0.5f, 1.0f));
                 spawnNextFloatingItem();
             }
-            else if (wwww == 1)
+            else if (spawnPattern == 1)
             {
                 spawnNextFloatingItem(UnityEngine.Random.Range(0.2f, 1.0f), UnityEngine.Random.Range(0.2f, 1.0f));
                 spawnNextFloatingItem(-UnityEngine.Random.Range(0.2f, 1.0f), -UnityEngine.Random.Range(0.2f, 1.0f));
                 spawnNextFloatingItem();
             }
-            else if (wwww == 2)
+            else if (spawnPattern == 2)
             {
                 spawnNextFloatingItem(UnityEngine.Random.Range(0.2f, 1.0f), UnityEngine.Random.Range(0.2f, 1.0f));
                 spawnNextFloatingItem(-UnityEngine.Random.Range(0.2f, 1.0f), -UnityEngine.Random.Range(0.2f, 1.0f));
                 spawnNextFloatingItem();
                 spawnNextFloatingItem(UnityEngine.Random.Range(0.2f, 1.0f), -UnityEngine.Random.Range(0.2f, 1.0f));
             }
-            else if (wwww == 3)
+            else if (spawnPattern == 3)
             {
                 spawnNextFloatingItem(UnityEngine.Random.Range(0.2f, 1.0f), UnityEngine.Random.Range(0.2f, 1.0f));
                 spawnNextFloatingItem(-UnityEngine.Random.Range(0.2f, 1.0f), -UnityEngine.Random.Range(0.2f, 1.0f));

@@ -123,19 +123,19 @@ public class UIInventory : IUIController {
     public void UpdateCraftableItems() {
         if (IsCraftOpened == true) {
             foreach (ItemInfoBox itemx in CraftableItems) {
-                bool so = true;
+                bool canCraft = true;
                 for (int x = 0; x < itemx.craftableDef.reqTypes.Length; x++) {
                     int reqc = itemx.craftableDef.reqCnts[x];
                     ItemType reqt = itemx.craftableDef.reqTypes[x];
                     int a = InventorySystem.Singleton.getItemCount(reqt);
 
                     if (a < reqc) {
-                        so = false;
+                        canCraft = false;
                         break;
                     }
                 }
 
-                if (so) {
+                if (canCraft) {
                     Color rgb = Color.green;
                     itemx.BgImg.color = rgb;
                 }

@@ -77,7 +77,7 @@ public class SharkAI : MonoBehaviour
 
     float d_forward;
     float d_fright45;
-    float d_fleft54;
+    float d_fleft45;
 
     private static Ray r = new Ray();
     public void updateRayCasts()
@@ -90,12 +90,12 @@ public class SharkAI : MonoBehaviour
         Vector3 ray_start = transform.position;
         ray_start.y = 0;
 
-        Vector3 dir_fright54 = (transform.forward + transform.right);
-        dir_fright54.y = 0;
-        dir_fright54.Normalize();
-        Vector3 dir_fleft54 = (transform.forward - transform.right);
-        dir_fleft54.y = 0;
-        dir_fleft54.Normalize();
+        Vector3 dir_fright45 = (transform.forward + transform.right);
+        dir_fright45.y = 0;
+        dir_fright45.Normalize();
+        Vector3 dir_fleft45 = (transform.forward - transform.right);
+        dir_fleft45.y = 0;
+        dir_fleft45.Normalize();
 
         r.origin = ray_start;
         r.direction = dir_forward;
@@ -109,7 +109,7 @@ public class SharkAI : MonoBehaviour
             d_forward = 9999999f;
         }
 
-        r.direction = dir_fright54;
+        r.direction = dir_fright45;
         if (Physics.Raycast(r, out h, sharkRayDist, mask))
         {
             d_fright45 = h.distance;
@@ -119,14 +119,14 @@ public class SharkAI : MonoBehaviour
             d_fright45 = 9999999f;
         }
 
-        r.direction = dir_fleft54;
+        r.direction = dir_fleft45;
         if (Physics.Raycast(r, out h, sharkRayDist, mask))
         {
-            d_fleft54 = h.distance;
+            d_fleft45 = h.distance;
         }
         else
         {
-            d_fleft54 = 9999999f;
+            d_fleft45 = 9999999f;
         }
     }
 
@@ -222,7 +222,7 @@ public class SharkAI : MonoBehaviour
 
 	void Start ()
     {
-        d = new GameObject("SharkDummy");
+        dummy = new GameObject("SharkDummy");
         Singleton = this;
 
         timeUntilNextAttackPossibiltiy = getRandomNextRaftAttackTime();
@@ -463,7 +463,7 @@ public class SharkAI : MonoBehaviour
                 t.timeLeft = Random.Range(10, 20);
             }
 
-            Transform wh = d.transform;
+            Transform wh = dummy.transform;
 
             wh.position = transform.position;
             wh.rotation = transform.rotation;
@@ -515,12 +515,12 @@ public class SharkAI : MonoBehaviour
             float v = 1 - d_forward / avoidDist;
             t.weight = v * 8;
 
-            float sideDiff = Mathf.Abs(d_fleft54 - d_fright45);
+            float sideDiff = Mathf.Abs(d_fleft45 - d_fright45);
             if(sideDiff < 1)
             {
                 t.dir = transform.right;
             }
-            else if(d_fleft54 > d_fright45)
+            else if(d_fleft45 > d_fright45)
             {
                 t.dir = -transform.right;
             }
@@ -618,7 +618,7 @@ public class SharkAI : MonoBehaviour
 
     bool bAttackMode = false;
 
-    GameObject d;
+    GameObject dummy;
 	void Update ()
     {
         UpdateSharkAttackAnims();

@@ -582,10 +582,10 @@ public class BuildSystem : ISystem
 
     public GameObject findPrefabFor(GameObject go)
     {
-        Buildable bzz = go.GetComponent<Buildable>();
-        if (bzz != null)
+        Buildable b = go.GetComponent<Buildable>();
+        if (b != null)
         {
-            Buildable bb = findBuildableDefForType(bzz.type);
+            Buildable bb = findBuildableDefForType(b.type);
             return bb.gameObject;
         }
 

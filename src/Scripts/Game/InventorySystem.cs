@@ -330,14 +330,14 @@ public class InventorySystem : ISystem {
 
 
 
-            int plCnt = 0;
+            int scraps = 0;
 
             int planks = 0;
             int leaves = 0;
 
             int potatoes = 0;
             int ropes = 0;
-            int Seeds = 0;
+            int seeds = 0;
 
 
             int id = UnityEngine.Random.Range(0, 7);
@@ -353,14 +353,14 @@ public class InventorySystem : ISystem {
             switch (id)
             {
                 case 0:
-                    plCnt = UnityEngine.Random.RandomRange(0, 3);
+                    scraps = UnityEngine.Random.RandomRange(0, 3);
                     leaves = UnityEngine.Random.RandomRange(0, 3);
 
                     potatoes = UnityEngine.Random.RandomRange(0, 3);
                     ropes = UnityEngine.Random.RandomRange(0, 3);
                     break;
                 case 1:
-                    plCnt = UnityEngine.Random.RandomRange(1, 4);
+                    scraps = UnityEngine.Random.RandomRange(1, 4);
                     break;
                 case 2:
                     potatoes = UnityEngine.Random.RandomRange(1, 3);
@@ -372,15 +372,15 @@ public class InventorySystem : ISystem {
                     ropes = UnityEngine.Random.RandomRange(1, 3);
                     break;
                 case 5:
-                    Seeds = UnityEngine.Random.RandomRange(1, 3);
+                    seeds = UnityEngine.Random.RandomRange(1, 3);
                     break;
                 default:
-                    plCnt = UnityEngine.Random.RandomRange(0, 2);
+                    scraps = UnityEngine.Random.RandomRange(0, 2);
                     leaves = UnityEngine.Random.RandomRange(0, 2);
 
                     potatoes = UnityEngine.Random.RandomRange(0, 2);
                     ropes = UnityEngine.Random.RandomRange(0, 2);
-                    Seeds = UnityEngine.Random.RandomRange(0, 2);
+                    seeds = UnityEngine.Random.RandomRange(0, 2);
 
                     break;
             }
@@ -391,53 +391,53 @@ public class InventorySystem : ISystem {
                 Main.GiveGold(1);
             }
 
-            string objectif = string.Empty;
+            string lootText = string.Empty;
 
-            if (plCnt != 0)
+            if (scraps != 0)
             {
-                InventorySystem.Singleton.addItem(ItemType.Scrap, plCnt, false);
+                InventorySystem.Singleton.addItem(ItemType.Scrap, scraps, false);
 
-                if (objectif.Length != 0) objectif += ", ";
-                objectif += plCnt + " scrap";
+                if (lootText.Length != 0) lootText += ", ";
+                lootText += scraps + " scrap";
 
             }
             if (planks != 0)
             {
                 InventorySystem.Singleton.addItem(ItemType.Plank, planks, false);
 
-                if (objectif.Length != 0) objectif += ", ";
-                objectif += planks + " planks";
+                if (lootText.Length != 0) lootText += ", ";
+                lootText += planks + " planks";
             }
             if (leaves != 0)
             {
                 InventorySystem.Singleton.addItem(ItemType.Leaves, leaves, false);
 
-                if (objectif.Length != 0) objectif += ", ";
-                objectif += leaves + " leaves";
+                if (lootText.Length != 0) lootText += ", ";
+                lootText += leaves + " leaves";
             }
             if (potatoes != 0)
             {
                 InventorySystem.Singleton.addItem(ItemType.Potato, potatoes, false);
 
-                if (objectif.Length != 0) objectif += ", ";
-                objectif += potatoes + " potatoes";
+                if (lootText.Length != 0) lootText += ", ";
+                lootText += potatoes + " potatoes";
             }
             if (ropes != 0)
             {
                 InventorySystem.Singleton.addItem(ItemType.Rope, ropes, false);
 
-                if (objectif.Length != 0) objectif += ", ";
-                objectif += ropes + " ropes";
+                if (lootText.Length != 0) lootText += ", ";
+                lootText += ropes + " ropes";
             }
-            if (Seeds != 0)
+            if (seeds != 0)
             {
-                InventorySystem.Singleton.addItem(ItemType.Seeds, Seeds, false);
+                InventorySystem.Singleton.addItem(ItemType.Seeds, seeds, false);
 
-                if (objectif.Length != 0) objectif += ", ";
-                objectif += Seeds + " seeds";
+                if (lootText.Length != 0) lootText += ", ";
+                lootText += seeds + " seeds";
             }
 
-            objectif += "!";
+            lootText += "!";
 
    
         }

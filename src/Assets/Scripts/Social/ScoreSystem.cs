@@ -94,7 +94,7 @@ public class ScoreSystem : ISystem
         return false;
     }
 
-    void load(bool result)
+    void onProgressReported(bool result)
     {
         if (result) { Debug.Log("Successfully reported progress"); }
         else { Debug.Log("Failed to report progress"); }
@@ -209,7 +209,7 @@ public class ScoreSystem : ISystem
 
     public static void ReportIntScoreToLeaderboard(GameLeaderboard leaderboard, long score)
     {
-        Social.ReportScore(score, GetLeaderboardIdFromName(leaderboard), Singleton.load);
+        Social.ReportScore(score, GetLeaderboardIdFromName(leaderboard), Singleton.onProgressReported);
     }
 
     static void FlagAchievmentCompleted(string id)
@@ -231,7 +231,7 @@ public class ScoreSystem : ISystem
             return;
         Social.ReportProgress(id, 100, (bool result) =>
         {
-            Singleton.load(result);
+            Singleton.onProgressReported(result);
             if (result)
                 FlagAchievmentCompleted(id);
         });

@@ -202,15 +202,15 @@ public class SeedBox : MonoBehaviour
     {       
         for (int i = 0; i < slots.Length; i++)
         {
-            SeedBoxSlot B = slots[i];
-            B.type = (ItemType)br.ReadInt32();
-            B.timeLeft = br.ReadSingle();
-            B.totalTime = br.ReadSingle();
+            SeedBoxSlot slot = slots[i];
+            slot.type = (ItemType)br.ReadInt32();
+            slot.timeLeft = br.ReadSingle();
+            slot.totalTime = br.ReadSingle();
         }
         for (int i = 0; i < slots.Length; i++)
         {
-            SeedBoxSlot B = slots[i];
-            if (B.type != ItemType.None)
+            SeedBoxSlot slot = slots[i];
+            if (slot.type != ItemType.None)
             {
                 setupSlotModel(i);
                 updateSlotModel(i);
@@ -223,10 +223,10 @@ public class SeedBox : MonoBehaviour
     {
         for (int i = 0; i < slots.Length; i++)
         {
-            SeedBoxSlot B = slots[i];
-            bw.Write((int)B.type);
-            bw.Write((float)B.timeLeft);
-            bw.Write((float)B.totalTime);
+            SeedBoxSlot slot = slots[i];
+            bw.Write((int)slot.type);
+            bw.Write((float)slot.timeLeft);
+            bw.Write((float)slot.totalTime);
         }
     }
 }

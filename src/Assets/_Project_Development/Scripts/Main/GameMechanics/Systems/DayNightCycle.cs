@@ -53,9 +53,9 @@ public class DayNightCycle : MonoBehaviour
             sunTime -= intervalSunUpdate;
         }
 
-        float daar = Time.deltaTime;
-        allTime += daar;
-        sunTime += daar;
+        float dt = Time.deltaTime;
+        allTime += dt;
+        sunTime += dt;
 
         if (allRot > 360f)
         {

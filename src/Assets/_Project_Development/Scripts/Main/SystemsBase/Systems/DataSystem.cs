@@ -172,12 +172,12 @@ public class DataSystem : ISystem
         PlayerMovement.Singleton.setPlayerPosition(vec);
 
 
-        Quaternion mat;
-        mat.x = br.ReadSingle();
-        mat.y = br.ReadSingle();
-        mat.z = br.ReadSingle();
-        mat.w = br.ReadSingle();
-        Camera.main.transform.rotation = mat;
+        Quaternion camRotation;
+        camRotation.x = br.ReadSingle();
+        camRotation.y = br.ReadSingle();
+        camRotation.z = br.ReadSingle();
+        camRotation.w = br.ReadSingle();
+        Camera.main.transform.rotation = camRotation;
         
 
         float rotX = br.ReadSingle();
@@ -258,9 +258,9 @@ public class DataSystem : ISystem
 
 
         //placing items
-        int formerQuantity = br.ReadInt32();
-        Debug.Log("Load  furniture count "+formerQuantity);
-        for (int formerIndex = 0; formerIndex < formerQuantity; formerIndex++)
+        int createdCount = br.ReadInt32();
+        Debug.Log("Load  furniture count "+createdCount);
+        for (int createdIndex = 0; createdIndex < createdCount; createdIndex++)
         {
             int itemTypeInt = br.ReadInt32();
             ItemType type = (ItemType) itemTypeInt;
