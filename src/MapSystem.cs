@@ -54,8 +54,6 @@ public class MapSystem : ISystem
             return;
         }
 
-        var v = PlayerMovement.Singleton.isInWater();
-
         lastSavedPlayerPos = PlayerMovement.Singleton.transform.position;
         API_SaveCurrentMapProgress();
     }

@@ -60,7 +60,7 @@ public class PalmBox : MonoBehaviour
 
         if (type == 0)
         {
-            var i = UnityEngine.Random.Range((int)(1), (int)(6));
+            var i = UnityEngine.Random.Range(1, 6);
 
             InventorySystem.Singleton.addItem(ItemType.Plank, i);
             var s = "You've harvested ";
@@ -83,7 +83,7 @@ public class PalmBox : MonoBehaviour
         }
         else
         {
-            var i = UnityEngine.Random.Range((int)1, (int)3);
+            var i = UnityEngine.Random.Range(1, 3);
 
             InventorySystem.Singleton.addItem(ItemType.Leaves, i);
             var s = "You've harvested ";
@@ -244,7 +244,7 @@ public class PalmBox : MonoBehaviour
     {
         bw.Write((int)state);
         bw.Write(axeHitsLeftToDestroyTree);
-        bw.Write((float)totalGrowTime);
-        bw.Write((float)nowGrowTime);
+        bw.Write(totalGrowTime);
+        bw.Write(nowGrowTime);
     }
 }

@@ -293,15 +293,12 @@ public class PlayerMovement : MonoBehaviour
         if (cm == 1)
             moveDir = transform.TransformDirection(new Vector3(RaftJoystick.inputDir.x, 0, RaftJoystick.inputDir.z));
 
-        float init_y = 0;
-       
-
         Transform cameraTransform = Camera.main.transform;
 
         rotY = Mathf.Clamp(rotY, minimumY, maximumY);
         float t = slerpSpeed * 60 * Time.deltaTime;
      
-        this.transform.rotation = Quaternion.Slerp(this.transform.rotation, Quaternion.Euler(rotY, init_y + rotX, 0f), t);
+        this.transform.rotation = Quaternion.Slerp(this.transform.rotation, Quaternion.Euler(rotY, rotX, 0f), t);
         cameraTransform.localRotation = Quaternion.Slerp(cameraTransform.localRotation, Quaternion.Euler(-rotY, rotX, 0f), t);
 
         float moveSpeed;

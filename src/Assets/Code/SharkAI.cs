@@ -67,8 +67,8 @@ public class SharkAI : MonoBehaviour
             ScoreSystem.ReportFinishedAchievment(GameAchievment.DefendYourselfFromShark);
         }
 
-        SharkAI.SharkTask tsk_run = new SharkAI.SharkTask();
-        tsk_run.type = SharkAI.SharkTaskType.RunAway;
+        SharkTask tsk_run = new SharkTask();
+        tsk_run.type = SharkTaskType.RunAway;
         tsk_run.runAwayDir = -transform.forward;
         tsk_run.timeLeft = Random.RandomRange(5, 10);
 
@@ -202,8 +202,8 @@ public class SharkAI : MonoBehaviour
         }
         
         bDidFirstRaftBite = false;
-        SharkAI.SharkTask tsk = new SharkAI.SharkTask();
-        tsk.type = SharkAI.SharkTaskType.AttackRaft;
+        SharkTask tsk = new SharkTask();
+        tsk.type = SharkTaskType.AttackRaft;
         tsk.b = b;
         tasks.Add(tsk);
     }
@@ -290,7 +290,7 @@ public class SharkAI : MonoBehaviour
         if(dist < damageDist && timeUntilNextDamage <= 0)
         {
             PlayerLifeFunctionsSystem.Singleton.onSharkDamage();
-            timeUntilNextDamage = ((float)Random.Range(5, 20) / (float)10);
+            timeUntilNextDamage = Random.Range(5, 20) / 10f;
         }
     }
 
@@ -687,10 +687,6 @@ public class SharkAI : MonoBehaviour
             updateTask(i);
         }
         
-        Vector3 p = transform.position;
-
-        transform.position = p;
-
         animator.SetBool("IsAttacking", bAttackMode);
         animator.SetBool("IsSwimming", !bAttackMode);
 

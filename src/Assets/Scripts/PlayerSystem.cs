@@ -1260,7 +1260,6 @@ public class PlayerSystem : ISystem
         {
             if( UIGamePlayMain.bUseDownThisFrame )
             {
-                Ray ray = GetCenterRay();
 				if( isLookingAtWater() )
 				{
                     int r1 = InventorySystem.Singleton.takeFunds( ItemType.EmptyMug, 1 );

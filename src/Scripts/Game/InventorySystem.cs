@@ -443,7 +443,7 @@ public class InventorySystem : ISystem {
         }
         else
         {
-            int cnt = InventorySystem.Singleton.addItem(it.type);
+            InventorySystem.Singleton.addItem(it.type);
 
         }
 

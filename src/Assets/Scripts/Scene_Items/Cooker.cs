@@ -153,7 +153,7 @@ public class Cooker : MonoBehaviour
     public void writeTo(BinaryWriter bw)
     {
         bw.Write((int)state);
-        bw.Write((float)timeLeft);
+        bw.Write(timeLeft);
         bw.Write((int)cooking);
     }
 }

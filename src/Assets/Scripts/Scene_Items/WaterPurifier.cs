@@ -124,7 +124,7 @@ public class WaterPurifier : MonoBehaviour {
 	
 	public void writeTo(BinaryWriter bw) {
 		bw.Write ((int)state);
-		bw.Write ((float)timeLeft);
+		bw.Write (timeLeft);
 	}
 
 

@@ -177,7 +177,7 @@ public class UIGamePlayMain : IUIController{
 	public StreamableImage[] streamableImagesToFetch;
 
 	public float GetCanvasScalerScreenScale(){
-		float currWindowH = (float)Screen.height;
+		float currWindowH = Screen.height;
 		float refResOrg = CanvasScalerForCanvas1.referenceResolution.y;
 		float newScale;
 		if (currWindowH > refResOrg) {
@@ -549,10 +549,9 @@ public class UIGamePlayMain : IUIController{
 		if (type == WindowType.GameList) {
 			WindowGameList.SetActive (true);
 			//
-			int toRemove = ScrollView_GameList.content.transform.childCount;
 			while (ScrollView_GameList.content.transform.childCount > 0 && ScrollView_GameList.content.transform.GetChild(0) != null) {
 				GameObject go2;
-				go2 = (GameObject)ScrollView_GameList.content.transform.GetChild (0).gameObject;
+				go2 = ScrollView_GameList.content.transform.GetChild (0).gameObject;
 				go2.transform.SetParent (null);
 				GameObject.Destroy (go2);
 			}
@@ -566,7 +565,7 @@ public class UIGamePlayMain : IUIController{
 				newButton = Instantiate (Prefab_DefaultBtnForMapLoading) as GameObject;
 				newButton.transform.SetParent (ScrollView_GameList.content.transform);
 				newButton.transform.localScale = Vector3.one;
-				newButton.transform.GetChild (0).GetComponent<Text> ().text = s.ToString ().Replace("_"," ");
+				newButton.transform.GetChild (0).GetComponent<Text> ().text = s.Replace("_"," ");
 				newButton.transform.GetChild (0).gameObject.AddComponent<Shadow> ();
 				newButton.transform.GetChild (0).gameObject.GetComponent<Shadow> ().effectColor = Color.black;
 				newButton.GetComponent<DefaultButtonHandler> ().DataStr = s;
@@ -1019,7 +1018,7 @@ public class UIGamePlayMain : IUIController{
 		}
 		else
 		{
-			m_lastFramerate = (float)m_frameCounter/m_timeCounter;
+			m_lastFramerate = m_frameCounter/m_timeCounter;
 			m_frameCounter = 0;
 			m_timeCounter = 0.0f;
 		}
@@ -1251,9 +1250,7 @@ public class UIGamePlayMain : IUIController{
 							NewFriends++;
 						}
 					}
-					double NewGold = 0.2*NewFriends;
-					float NewGoldSingle = (float)NewGold;
-					int NewGoldInt = (int)NewGoldSingle;
+					int NewGoldInt = (int)(0.2*NewFriends);
 					if (NewGoldInt > 0) {
 						Main.GiveGold (NewGoldInt);
 					}

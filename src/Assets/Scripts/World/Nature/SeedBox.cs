@@ -225,8 +225,8 @@ public class SeedBox : MonoBehaviour
         {
             SeedBoxSlot slot = slots[i];
             bw.Write((int)slot.type);
-            bw.Write((float)slot.timeLeft);
-            bw.Write((float)slot.totalTime);
+            bw.Write(slot.timeLeft);
+            bw.Write(slot.totalTime);
         }
     }
 }

@@ -66,19 +66,9 @@ public class DayNightCycle : MonoBehaviour
         float percentOfTimePassed = (allRot / 360.0f);
         curHour = percentOfTimePassed * 24f;
 
-        //0 - night  1day
-        float time = 0;
         float daytime = GetCurHour();
-        if (daytime < 12)
-        {
-            time = daytime / 12f;
-        }
-        else
-        {
-            time = (24f - daytime) / 12f;
-        }
         
-        Vector3 daytimeCol = new Vector3(255.0f * MidDayWaterCol.r, 255.0f * MidDayWaterCol.g, 255.0f * MidDayWaterCol.b);;
+        Vector3 daytimeCol = new Vector3(255.0f * MidDayWaterCol.r, 255.0f * MidDayWaterCol.g, 255.0f * MidDayWaterCol.b);
         Vector3 nightCol = new Vector3(255.0f * NightWaterCol.r, 255.0f * NightWaterCol.g, 255.0f * NightWaterCol.b);
         
         Vector3 finalCol;

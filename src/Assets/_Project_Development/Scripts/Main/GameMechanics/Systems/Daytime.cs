@@ -19,7 +19,7 @@ public class Daytime : MonoBehaviour
             return;
         }
         
-        Vector3 daytimeCol = new Vector3(255.0f * MidDayWaterCol.r, 255.0f * MidDayWaterCol.g, 255.0f * MidDayWaterCol.b);;
+        Vector3 daytimeCol = new Vector3(255.0f * MidDayWaterCol.r, 255.0f * MidDayWaterCol.g, 255.0f * MidDayWaterCol.b);
         Vector3 nightCol = new Vector3(255.0f * NightWaterCol.r, 255.0f * NightWaterCol.g, 255.0f * NightWaterCol.b);
         
         Vector3 finalCol;
