@@ -148,7 +148,7 @@ public class UIInventory : IUIController {
     }
     public void LightUsingItemInQuickInv() {
         foreach (ItemInfoBox itemx in QuickInventoryItems) {
-            if ((int)itemx.HoldingItemType == 0 && itemx.areQuickInvHands == false) {
+            if (itemx.HoldingItemType == ItemType.None && itemx.areQuickInvHands == false) {
                 Color olda = Color.white;
                 olda.a = 0.5f;
                 itemx.BgImg.color = olda;
@@ -425,7 +425,7 @@ public class UIInventory : IUIController {
         foreach (ItemInfoBox itemx in QuickInventoryItems) {
             if (itemx.areQuickInvHands == false)
             {
-                if ((int)itemx.HoldingItemType == 0) {
+                if (itemx.HoldingItemType == ItemType.None) {
                     Color oldaa = Color.white;
                     oldaa.a = 0.5f;
                     itemx.BgImg.color = oldaa;
@@ -544,10 +544,10 @@ public class UIInventory : IUIController {
     }
     private void InitItemShop() {
         for (int i = 0; i < 35; i++) {
-            switch (i) {
-                case 0:
-                case 2:
-                case 28:
+            switch ((ItemType)i) {
+                case ItemType.None:
+                case ItemType.Barrel:
+                case ItemType.FloatingWoodenBox:
                     continue;
             }
 

@@ -1050,7 +1050,7 @@ public class BuildSystem : ISystem
             }
             float ya = PlayerMovement.Singleton.transform.position.y;
 
-            int gy = (int)Mathf.Floor((ya + 0.5f) / 2.0f);
+            int gy = (int)Mathf.Floor((ya + 0.5f) / GRID_Y);
             placingPlane.transform.position = new Vector3(placingPlane.transform.position.x, (gy) * GRID_Y, placingPlane.transform.position.z);
             placingPlaneTop.transform.position = new Vector3(placingPlane.transform.position.x, (gy + 1) * GRID_Y, placingPlaneTop.transform.position.z);
 
